@@ -1,0 +1,11 @@
+using UnityEngine;
+using CielaSpike;
+
+/// <summary>
+/// Start is empty, so this component does nothing once attached.
+/// </summary>
+public class WebCamPreview : MonoBehaviour {
+    // Use this for initialization
+    void Start () {
+    }
+}
