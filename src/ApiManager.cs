@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System;
 using Parse;
 using System.Collections.Generic;
-using AssemblyCSharp;
 public class ApiManager
 {
 

@@ -1,5 +1,4 @@
 using System;
-using VelteTix;
 
 public class DateUtils
 {

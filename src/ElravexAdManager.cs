@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using VelteTix;
 using simple_json;
 
 public class ElravexAdManager

@@ -4,7 +4,6 @@ using System.Reflection;
 using System;
 
 using Parse;
-using BarcodeScanner;
 
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CielaSpike;
 
 /// <summary>
 /// Start is empty, so this component does nothing once attached.

@@ -1,4 +1,3 @@
-using SimpleJSON;
 
 using System;
 using System.IO;
@@ -6,7 +5,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Common.Video;
 
 /// <summary>
 /// Local file browser: lists a parent entry, then video files, then folders, and plays a chosen

@@ -1,5 +1,4 @@
 using System;
-using Plugins.Common.Helper;
 using UnityEngine;
 using UnityEngine.UI;
 

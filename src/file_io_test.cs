@@ -1,5 +1,4 @@
 using UnityEngine;
-using VelteTix;
 
 public class file_io_test : MonoBehaviour {
 
