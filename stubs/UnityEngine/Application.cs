@@ -52,7 +52,7 @@ namespace UnityEngine
 		static float last = -1;
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static int frameCount { get; internal set; }
+		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 
 		/// <summary>Frame time follows the wall clock; a frame's delta is capped at 1/3 s as Unity's maximumDeltaTime.</summary>
@@ -62,6 +62,7 @@ namespace UnityEngine
 			deltaTime = last < 0 ? 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30) : Math.Min(now - last, 1f / 3);
 			last = now;
 			time += deltaTime;
+			frameCount++;
 		}
 		internal static void reset() { clock.Restart(); last = -1; time = 0; deltaTime = 0; frameCount = 0; }
 	}
@@ -193,6 +194,8 @@ namespace UnityEngine
 		public static class VRSettings
 		{
 			public static bool enabled;
+			public static string loadedDeviceName { get; private set; } = "";
+			public static void LoadDeviceByName(string deviceName) => loadedDeviceName = deviceName;
 		}
 	}
 }

@@ -16,6 +16,7 @@ namespace UnityEngine
 		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal float until;
+		internal int frame;
 		internal bool done;
 
 		internal bool ready => wait switch
@@ -31,6 +32,7 @@ namespace UnityEngine
 		internal void step()
 		{
 			wait = null;
+			frame = Time.frameCount;
 			while (stack.Count > 0)
 			{
 				IEnumerator e = stack.Peek();
@@ -226,7 +228,7 @@ namespace UnityEngine
 			{
 				if (!coroutines.Contains(c)) continue;
 				if (!Object.alive(c.owner) || !c.owner.go.activeInHierarchy) { coroutines.Remove(c); continue; }
-				if (!c.ready) continue;
+				if (!c.ready || c.frame == Time.frameCount) continue;
 				c.step();
 				if (c.done) coroutines.Remove(c);
 			}
@@ -237,7 +239,6 @@ namespace UnityEngine
 			GUI.end_pass();
 			end_of_frame();
 			Input.end_frame();
-			Time.frameCount++;
 		}
 
 		internal static void end_of_frame()

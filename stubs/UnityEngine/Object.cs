@@ -1,4 +1,5 @@
 // Part of the Unity engine stand-in: Object (null semantics, Instantiate, Destroy) and serialized copying.
+#pragma warning disable SYSLIB0050
 using System;
 using System.Collections;
 using System.Collections.Generic;
