@@ -3,6 +3,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace UnityEngine
@@ -121,7 +122,12 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) => LogWarning(message);
 		public static void LogError(object message) => Console.WriteLine("Error: " + text(message));
 		public static void LogError(object message, Object context) => LogError(message);
-		public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
+		/// <summary>Type, message and the script frames of the stack (reflection frames of the player loop left out).</summary>
+		public static void LogException(Exception exception)
+		{
+			var frames = (exception.StackTrace ?? "").Split('\n').Where(l => !l.Contains(" System.Reflection.") && !l.Contains("InvokeStub_"));
+			Console.WriteLine(exception.GetType().Name + ": " + exception.Message + "\n" + string.Join("\n", frames).TrimEnd());
+		}
 		public static void LogException(Exception exception, Object context) => LogException(exception);
 	}
 

@@ -70,8 +70,8 @@ namespace UnityEngine
 
 		static Object load_file(string file)
 		{
-			string name = Path.GetFileName(file), lower = name.ToLowerInvariant();
-			string bare = name.Substring(0, name.IndexOf('.') < 0 ? name.Length : name.IndexOf('.'));
+			string fn = Path.GetFileName(file), lower = fn.ToLowerInvariant(), kind = kinds.FirstOrDefault(k => lower.EndsWith(k));
+			string bare = kind != null ? fn.Substring(0, fn.Length - kind.Length) : Path.GetFileNameWithoutExtension(fn);
 			if (lower.EndsWith(".prefab.json")) return View.build(File.ReadAllText(file), bare, true);
 			if (lower.EndsWith(".mat.json"))
 			{
