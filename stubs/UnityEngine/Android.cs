@@ -44,11 +44,7 @@ namespace UnityEngine
 		public T Call<T>(string methodName, params object[] args) => wrap<T>(member(BindingFlags.InvokeMethod | BindingFlags.Instance, methodName, obj, args));
 		public void CallStatic(string methodName, params object[] args) => member(BindingFlags.InvokeMethod | BindingFlags.Static, methodName, null, args);
 		public T CallStatic<T>(string methodName, params object[] args) => wrap<T>(member(BindingFlags.InvokeMethod | BindingFlags.Static, methodName, null, args));
-		public T Get<T>(string fieldName) => wrap<T>(member(BindingFlags.GetField | BindingFlags.GetProperty | BindingFlags.Instance, fieldName, obj, null));
-		public void Set<T>(string fieldName, T val) => member(BindingFlags.SetField | BindingFlags.SetProperty | BindingFlags.Instance, fieldName, obj, new object[] { val });
 		public T GetStatic<T>(string fieldName) => wrap<T>(member(BindingFlags.GetField | BindingFlags.GetProperty | BindingFlags.Static, fieldName, null, null));
-		public void SetStatic<T>(string fieldName, T val) => member(BindingFlags.SetField | BindingFlags.SetProperty | BindingFlags.Static, fieldName, null, new object[] { val });
-		public object GetRawObject() => obj;
 		public void Dispose() { }
 	}
 

@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 namespace UnityEngine
 {
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13, Android = 11 }
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }
 	public enum NPOTSupport { None, Restricted, Full }
 	public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
@@ -24,9 +23,7 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static int targetFrameRate = -1;
-		public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 		public static string loadedLevelName => SceneManagement.SceneManager.active;
-		public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
 
 		static string folder(string name) { string p = Path.GetFullPath(Path.Combine(EngineHost.run_folder, name)); Directory.CreateDirectory(p); return p; }
 		public static string persistentDataPath => folder("persistent");
@@ -97,7 +94,6 @@ namespace UnityEngine
 		public static DeviceType deviceType => DeviceType.Desktop;
 		public static string operatingSystem => RuntimeInformation.OSDescription + (Environment.Is64BitOperatingSystem ? " 64bit" : "");
 		public static OperatingSystemFamily operatingSystemFamily => OperatingSystem.IsWindows() ? OperatingSystemFamily.Windows : OperatingSystem.IsMacOS() ? OperatingSystemFamily.MacOSX : OperatingSystem.IsLinux() ? OperatingSystemFamily.Linux : OperatingSystemFamily.Other;
-		public static string processorType => cpuinfo("model name") ?? RuntimeInformation.ProcessArchitecture.ToString();
 		public static int processorCount => Environment.ProcessorCount;
 		public static int processorFrequency => (int)double.Parse(cpuinfo("cpu MHz") ?? "0", CultureInfo.InvariantCulture);
 		public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20);
@@ -116,28 +112,18 @@ namespace UnityEngine
 	{
 		static string text(object m) => m == null ? "Null" : m.ToString();
 		public static void Log(object message) => Console.WriteLine(text(message));
-		public static void Log(object message, Object context) => Log(message);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-		public static void LogWarning(object message) => Console.WriteLine("Warning: " + text(message));
-		public static void LogWarning(object message, Object context) => LogWarning(message);
 		public static void LogError(object message) => Console.WriteLine("Error: " + text(message));
-		public static void LogError(object message, Object context) => LogError(message);
 		/// <summary>Type, message and the script frames of the stack (reflection frames of the player loop left out).</summary>
 		public static void LogException(Exception exception)
 		{
 			var frames = (exception.StackTrace ?? "").Split('\n').Where(l => !l.Contains(" System.Reflection.") && !l.Contains("InvokeStub_"));
 			Console.WriteLine(exception.GetType().Name + ": " + exception.Message + "\n" + string.Join("\n", frames).TrimEnd());
 		}
-		public static void LogException(Exception exception, Object context) => LogException(exception);
 	}
-
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public struct Touch
 	{
-		public int fingerId;
-		public Vector2 position, deltaPosition;
-		public TouchPhase phase;
+		public Vector2 position;
 	}
 
 	/// <summary>Input of an Android device fed by the host: one finger (also seen as mouse button 0 and "Fire1").</summary>
@@ -145,19 +131,14 @@ namespace UnityEngine
 	{
 		internal static Vector3 pos;
 		internal static bool held, pressed, clicking;
-		static Vector3 last_pos;
-
 		public static Vector3 mousePosition => pos;
 		public static int touchCount => held || clicking ? 1 : 0;
 		public static Touch GetTouch(int index)
 		{
 			if (index != 0 || touchCount == 0) throw new ArgumentException("Index out of bounds.");
-			var d = (Vector2)(pos - last_pos);
-			return new Touch { position = pos, deltaPosition = d, phase = pressed ? TouchPhase.Began : d == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved };
+			return new Touch { position = pos };
 		}
-		public static bool GetMouseButton(int button) => button == 0 && (held || clicking);
-		public static bool GetMouseButtonDown(int button) => button == 0 && pressed;
-		public static bool GetButton(string name) => name == "Fire1" && GetMouseButton(0);
+		public static bool GetButton(string name) => name == "Fire1" && (held || clicking);
 		public static bool GetButtonDown(string name) => name == "Fire1" && pressed;
 
 		internal static void pointer(float x, float y, bool down)
@@ -171,7 +152,7 @@ namespace UnityEngine
 			pos = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
 			clicking = pressed = true;
 		}
-		internal static void end_frame() { pressed = clicking = false; last_pos = pos; }
+		internal static void end_frame() { pressed = clicking = false; }
 	}
 
 	namespace Rendering
@@ -181,15 +162,9 @@ namespace UnityEngine
 
 	namespace SceneManagement
 	{
-		public struct Scene
-		{
-			public string name { get; internal set; }
-		}
-
 		public static class SceneManager
 		{
 			internal static string active = "";
-			public static Scene GetActiveScene() => new Scene { name = active };
 			/// <summary>Loads at the end of the current frame (see EngineHost.step).</summary>
 			public static void LoadScene(string sceneName) => Engine.pending_scene = sceneName;
 		}
@@ -200,8 +175,6 @@ namespace UnityEngine
 		public static class VRSettings
 		{
 			public static bool enabled;
-			public static string loadedDeviceName { get; private set; } = "";
-			public static void LoadDeviceByName(string deviceName) => loadedDeviceName = deviceName;
 		}
 	}
 }

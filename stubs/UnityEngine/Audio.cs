@@ -4,7 +4,6 @@ using System;
 namespace UnityEngine
 {
 	public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
-	public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
 
 	public class AudioClip : Object
 	{
@@ -37,8 +36,8 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1, pitch = 1, spatialBlend;
-		public bool loop, mute, spatialize, playOnAwake = true;
+		public float volume = 1, spatialBlend;
+		public bool loop, spatialize, playOnAwake = true;
 		[NonSerialized] float started_at = -1, paused_pos = -1;
 
 		float position
@@ -61,7 +60,6 @@ namespace UnityEngine
 		public void Play() { if (clip == null) return; started_at = Time.realtimeSinceStartup - (paused_pos < 0 ? 0 : paused_pos); paused_pos = -1; }
 		public void Stop() { started_at = -1; paused_pos = -1; }
 		public void Pause() { if (started_at < 0) return; paused_pos = position; started_at = -1; }
-		public void UnPause() { if (paused_pos >= 0) Play(); }
 		internal override void on_awake() { if (playOnAwake && enabled) Play(); }
 
 		/// <summary>Plays the clip from a temporary "One shot audio" object, destroyed when the clip ends.</summary>

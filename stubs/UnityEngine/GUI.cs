@@ -26,18 +26,13 @@ namespace UnityEngine
 		internal static void label(string text) => current.Add((text ?? "", false));
 
 		public static bool Button(Rect position, string text) => button(text);
-		public static void Label(Rect position, string text) => label(text);
 		public static void Box(Rect position, string text) => label(text);
-		public static string TextField(Rect position, string text) { label(text); return text; }
 	}
 
 	public static class GUILayout
 	{
 		public static bool Button(string text, params GUILayoutOption[] options) => GUI.button(text);
 		public static void Label(string text, params GUILayoutOption[] options) => GUI.label(text);
-		public static void Box(string text, params GUILayoutOption[] options) => GUI.label(text);
-		public static string TextField(string text, params GUILayoutOption[] options) { GUI.label(text); return text; }
 		public static GUILayoutOption Height(float height) => new GUILayoutOption { value = height };
-		public static GUILayoutOption Width(float width) => new GUILayoutOption { value = width };
 	}
 }

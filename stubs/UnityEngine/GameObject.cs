@@ -41,8 +41,6 @@ namespace UnityEngine
 			if (was != activeInHierarchy) Engine.activation(this, !was);
 		}
 
-		public bool CompareTag(string t) => tag == t;
-
 		internal void attach(Component c)
 		{
 			c.go = this;
@@ -67,17 +65,11 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { foreach (var c in components) if (c is T t) return t; return default; }
 		public Component GetComponent(Type type) { foreach (var c in components) if (type.IsInstanceOfType(c)) return c; return null; }
-		public Component GetComponent(string type) { foreach (var c in components) if (c.GetType().Name == type) return c; return null; }
 		public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in components) if (c is T t) l.Add(t); return l.ToArray(); }
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive) { var a = collect<T>(includeInactive, true); return a.Count > 0 ? a[0] : default; }
 		public T[] GetComponentsInChildren<T>() => collect<T>(false, false).ToArray();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => collect<T>(includeInactive, false).ToArray();
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parent) if (t.gameObject.active_chain) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-			return default;
-		}
 
 		List<T> collect<T>(bool inactive, bool first)
 		{
@@ -95,7 +87,6 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		/// <summary>Calls the method on every MonoBehaviour of this active object; with RequireReceiver a missing
 		/// receiver is logged as an error, as Unity does.</summary>
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -134,12 +125,6 @@ namespace UnityEngine
 				if (t == null || t.gameObject.name != parts[i]) return false;
 			return !rooted || t == null;
 		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (var go in Engine.scene_objects(false)) if (go.tag == tag) return go;
-			return null;
-		}
 	}
 
 	public class Component : Object
@@ -150,7 +135,6 @@ namespace UnityEngine
 		public Transform transform => go?.transform;
 		public override string name { get => go?.name ?? ""; set { if (go != null) go.name = value; } }
 		public string tag { get => go.tag; set => go.tag = value; }
-		public bool CompareTag(string t) => go.tag == t;
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type type) => go.GetComponent(type);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
@@ -158,10 +142,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-		public void SendMessage(string methodName) => go.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
-		public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
 		/// <summary>Called once when the component first becomes part of an active object (Awake time).</summary>
 		internal virtual void on_awake() { }
 	}
@@ -187,8 +167,5 @@ namespace UnityEngine
 		[NonSerialized] internal bool started;
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.start_coroutine(this, routine);
-		public void StopCoroutine(IEnumerator routine) => Engine.coroutines.RemoveAll(c => c.owner == this && c.root == routine);
-		public void StopCoroutine(Coroutine routine) => Engine.coroutines.Remove(routine);
-		public void StopAllCoroutines() => Engine.coroutines.RemoveAll(c => c.owner == this);
 	}
 }

@@ -1,13 +1,10 @@
 // Part of the Unity engine stand-in: textures, materials, shaders, meshes, renderers, cameras, colliders, physics.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-
 	public class Texture : Object
 	{
 		[NonSerialized] internal int w, h;
@@ -18,11 +15,10 @@ namespace UnityEngine
 	/// <summary>A texture sized from its image header; pixels exist only once the code sets or reads them.</summary>
 	public class Texture2D : Texture
 	{
-		[NonSerialized] Color32[] pixels;
+		[NonSerialized] byte[] rgba;
 		[NonSerialized] internal byte[] source;
 
 		public Texture2D(int width, int height) { w = width; h = height; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 		internal Texture2D() { }
 
 		/// <summary>Width and height of a PNG or JPEG, or null when the bytes are neither.</summary>
@@ -44,45 +40,39 @@ namespace UnityEngine
 			return null;
 		}
 
+		/// <summary>Takes the size from the PNG/JPEG header; false (and 8x8) when the bytes are not an image.</summary>
 		public bool LoadImage(byte[] data)
 		{
 			var size = image_size(data);
-			pixels = null;
+			rgba = null;
 			if (size == null) { w = h = 8; source = null; return false; }
 			(w, h) = size.Value;
 			source = data;
 			return true;
 		}
-		public bool LoadImage(byte[] data, bool markNonReadable) => LoadImage(data);
 
-		Color32[] px()
+		/// <summary>Pixels exist (black, transparent) from the first SetPixel; a loaded image is not decoded.</summary>
+		public void SetPixel(int x, int y, Color c)
 		{
-			if (pixels == null || pixels.Length != w * h) { pixels = new Color32[w * h]; source = null; }
-			return pixels;
+			if (x < 0 || y < 0 || x >= w || y >= h) return;
+			if (rgba == null || rgba.Length != w * h * 4) { rgba = new byte[w * h * 4]; source = null; }
+			int i = (y * w + x) * 4;
+			rgba[i] = b8(c.r); rgba[i + 1] = b8(c.g); rgba[i + 2] = b8(c.b); rgba[i + 3] = b8(c.a);
 		}
-		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < w && y < h) px()[y * w + x] = color; }
-		public Color GetPixel(int x, int y) => px()[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)];
-		public void SetPixels(Color[] colors) { var p = px(); for (int i = 0; i < p.Length && i < colors.Length; i++) p[i] = colors[i]; }
-		public Color[] GetPixels() { var p = px(); var c = new Color[p.Length]; for (int i = 0; i < p.Length; i++) c[i] = p[i]; return c; }
+		static byte b8(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255);
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		/// <summary>Nothing is drawn, so reading the screen gives black pixels.</summary>
-		public void ReadPixels(Rect source, int destX, int destY)
-		{
-			for (int y = 0; y < (int)source.height; y++) for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.black);
-		}
 
 		/// <summary>PNG (RGBA, 8 bits) of the pixels; a texture loaded from a PNG and not changed gives its own bytes.</summary>
 		public byte[] EncodeToPNG()
 		{
-			if (pixels == null && source != null && source[0] == 0x89) return source;
-			var p = px();
+			if (rgba == null && source != null && source[0] == 0x89) return source;
 			var raw = new MemoryStream();
 			using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true))
 				for (int y = h - 1; y >= 0; y--)
 				{
 					z.WriteByte(0);
-					for (int x = 0; x < w; x++) { var c = p[y * w + x]; z.WriteByte(c.r); z.WriteByte(c.g); z.WriteByte(c.b); z.WriteByte(c.a); }
+					if (rgba != null) z.Write(rgba, y * w * 4, w * 4);
+					else z.Write(new byte[w * 4]);
 				}
 			var o = new MemoryStream();
 			o.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 });
@@ -118,7 +108,6 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal Texture2D tex;
 		public Texture2D texture => tex;
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { tex = texture, name = texture.name };
 	}
 
 	public class Shader : Object
@@ -132,18 +121,10 @@ namespace UnityEngine
 		public Shader shader;
 		public Color color = Color.white;
 		public Texture mainTexture;
-		[NonSerialized] Dictionary<string, object> props = new Dictionary<string, object>();
-
 		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; props = new Dictionary<string, object>(source.props); name = source.name; }
+		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name; }
 		internal Material() { }
 		internal override Object clone() => new Material(this);
-
-		public void SetTexture(string name, Texture value) { if (name == "_MainTex") mainTexture = value; else props[name] = value; }
-		public Texture GetTexture(string name) => name == "_MainTex" ? mainTexture : props.GetValueOrDefault(name) as Texture;
-		public void SetColor(string name, Color value) { if (name == "_Color") color = value; else props[name] = value; }
-		public void SetFloat(string name, float value) => props[name] = value;
-		public float GetFloat(string name) => props.GetValueOrDefault(name) is float f ? f : 0;
 	}
 
 	public class Mesh : Object
@@ -156,22 +137,10 @@ namespace UnityEngine
 		public Vector3[] normals { get => (Vector3[])n.Clone(); set => n = (Vector3[])value.Clone(); }
 		public Vector2[] uv { get => (Vector2[])u.Clone(); set => u = (Vector2[])value.Clone(); }
 		public int[] triangles { get => (int[])t.Clone(); set => t = (int[])value.Clone(); }
-		public int vertexCount => v.Length;
 		public void Clear() { v = new Vector3[0]; n = new Vector3[0]; u = new Vector2[0]; t = new int[0]; }
+		/// <summary>Nothing is drawn, so there are no bounds to keep.</summary>
 		public void RecalculateBounds() { }
-		/// <summary>Area-weighted vertex normals from the triangles.</summary>
-		public void RecalculateNormals()
-		{
-			var r = new Vector3[v.Length];
-			for (int i = 0; i + 2 < t.Length; i += 3)
-			{
-				Vector3 f = Vector3.Cross(v[t[i + 1]] - v[t[i]], v[t[i + 2]] - v[t[i]]);
-				r[t[i]] += f; r[t[i + 1]] += f; r[t[i + 2]] += f;
-			}
-			for (int i = 0; i < r.Length; i++) r[i] = r[i].normalized;
-			n = r;
-		}
-		internal override Object clone() { var m = (Mesh)MemberwiseClone(); return m; }
+		internal override Object clone() => (Mesh)MemberwiseClone();
 	}
 
 	public class MeshFilter : Component
@@ -193,32 +162,25 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public Material[] sharedMaterials = new Material[0];
+		Material shared;
 		[NonSerialized] bool own;
-		public Material sharedMaterial
-		{
-			get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null;
-			set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; own = false; }
-		}
-		/// <summary>The renderer's own material: an instance copy of the shared one on first use, as Unity does.</summary>
+		/// <summary>The renderer's own material: the first read after an assignment makes an instance copy, as Unity does.</summary>
 		public Material material
 		{
 			get
 			{
-				Material m = sharedMaterial;
-				if (!own && alive(m)) { sharedMaterial = m = new Material(m) { name = m.name + " (Instance)" }; own = true; }
-				return m;
+				if (!own && alive(shared)) { shared = new Material(shared) { name = shared.name + " (Instance)" }; own = true; }
+				return shared;
 			}
-			set { sharedMaterial = value; own = true; }
+			set { shared = value; own = false; }
 		}
-		public Material[] materials { get { if (sharedMaterials.Length > 0) _ = material; return (Material[])sharedMaterials.Clone(); } set { sharedMaterials = (Material[])value.Clone(); own = true; } }
 	}
 
 	public class MeshRenderer : Renderer { }
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
+		public float fieldOfView = 60, nearClipPlane = 0.3f;
 
 		/// <summary>The first enabled camera on an active object tagged "MainCamera", else the first camera.</summary>
 		public static Camera main
@@ -244,7 +206,6 @@ namespace UnityEngine
 			Vector3 dir = transform.rotation * d;
 			return new Ray(transform.position + dir * nearClipPlane, dir);
 		}
-		public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(new Vector3(p.x / Screen.width, p.y / Screen.height, 0));
 	}
 
 	public class Collider : Component

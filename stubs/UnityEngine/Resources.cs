@@ -56,17 +56,15 @@ namespace UnityEngine
 			if (typeof(T) == typeof(Sprite) && o is Texture2D tex)
 			{
 				string key = path + "#sprite";
-				lock (cache) { if (!cache.TryGetValue(key, out var s)) cache[key] = s = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)); return (T)s; }
+				lock (cache) { if (!cache.TryGetValue(key, out var s)) cache[key] = s = new Sprite { tex = tex, name = tex.name }; return (T)s; }
 			}
 			return o as T;
 		}
-		public static Object Load(string path, Type type) { var o = Load(path); return type.IsInstanceOfType(o) ? o : null; }
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object => Engine.find_all<T>(true).ToArray();
 		public static Object GetBuiltinResource(Type type, string path)
 		{
 			lock (cache) { if (!cache.TryGetValue("builtin:" + path, out var o)) cache["builtin:" + path] = o = type == typeof(Font) ? new Font(Path.GetFileNameWithoutExtension(path)) : null; return o; }
 		}
-		public static void UnloadUnusedAssets() { }
 
 		static Object load_file(string file)
 		{
@@ -206,7 +204,6 @@ namespace UnityEngine
 			var f = v.EnumerateArray().ToArray();
 			if (type == typeof(Vector2)) return new Vector2(num(f, 0), num(f, 1));
 			if (type == typeof(Vector3)) return new Vector3(num(f, 0), num(f, 1), num(f, 2));
-			if (type == typeof(Vector4)) return new Vector4(num(f, 0), num(f, 1), num(f, 2), num(f, 3));
 			if (type == typeof(Color)) return new Color(num(f, 0), num(f, 1), num(f, 2), f.Length > 3 ? num(f, 3) : 1);
 			if (type == typeof(Rect)) return new Rect(num(f, 0), num(f, 1), num(f, 2), num(f, 3));
 			Type et = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		[NonSerialized] Transform _parent;
@@ -43,16 +41,11 @@ namespace UnityEngine
 		}
 		public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
 		public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-		public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
 		public Transform parent { get => _parent; set => SetParent(value, true); }
 		public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
-		public int GetSiblingIndex() => _parent == null ? Engine.roots.IndexOf(gameObject) : _parent.children.IndexOf(this);
-		public void SetAsLastSibling() { if (_parent != null) { _parent.children.Remove(this); _parent.children.Add(this); } }
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		/// <summary>Reparents; with worldPositionStays the world position, rotation and (approximately) scale are kept.</summary>
@@ -109,24 +102,15 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string path) => Find(path);
 
-		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			Vector3 d = worldPosition - position;
 			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
 		}
-		public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-		public void Rotate(Vector3 eulers, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = lr * q;
-			else rotation = q * rotation;
-		}
-		public void Translate(Vector3 v) => position += rotation * v;
+		/// <summary>Turns by the Euler angles about the object's own axes.</summary>
+		public void Rotate(float x, float y, float z) => localRotation = lr * Quaternion.Euler(x, y, z);
 
 		/// <summary>Enumerates a snapshot of the children, so destroying or moving them meanwhile is safe.</summary>
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();

@@ -10,8 +10,6 @@ namespace UnityEngine
 	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum HorizontalWrapMode { Wrap, Overflow }
-	public enum VerticalWrapMode { Truncate, Overflow }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
 	public class Font : Object
 	{
@@ -23,22 +21,18 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal byte[] data = new byte[0];
 		public string text => System.Text.Encoding.UTF8.GetString(data);
-		public byte[] bytes => data;
 		public override string ToString() => text;
 	}
 
 	public sealed class RectTransform : Transform
 	{
-		public Vector2 sizeDelta = new Vector2(100, 100), anchoredPosition, anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
-		/// <summary>The local rectangle around the pivot (anchors taken as one point).</summary>
-		public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+		public Vector2 sizeDelta = new Vector2(100, 100);
 	}
 
 	public class Canvas : Behaviour
 	{
 		public RenderMode renderMode;
 		public Camera worldCamera;
-		public int sortingOrder;
 	}
 }
 
@@ -47,8 +41,6 @@ namespace UnityEngine.UI
 	public class Graphic : Behaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
-		public Material material;
 		public RectTransform rectTransform => transform as RectTransform ?? gameObject.AddComponent<RectTransform>();
 	}
 
@@ -59,36 +51,24 @@ namespace UnityEngine.UI
 		public string text = "";
 		public Font font;
 		public int fontSize = 14;
-		public FontStyle fontStyle;
 		public TextAnchor alignment;
 		public HorizontalWrapMode horizontalOverflow;
-		public VerticalWrapMode verticalOverflow;
-		public bool supportRichText = true, resizeTextForBestFit;
-		public float lineSpacing = 1;
 	}
 
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture;
-		public Rect uvRect = new Rect(0, 0, 1, 1);
-		public Texture mainTexture => texture;
 	}
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
 		public Sprite sprite;
-		public Type type;
 		public float fillAmount = 1;
-		public bool preserveAspect;
-		public Texture mainTexture => sprite?.texture;
 	}
 
 	public class Selectable : Behaviour
 	{
 		public bool interactable = true;
-		public Graphic targetGraphic;
-		public bool IsInteractable() => interactable;
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -113,22 +93,19 @@ namespace UnityEngine.UI
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
 		public SliderEvent onValueChanged = new SliderEvent();
 		public float minValue, maxValue = 1;
-		public bool wholeNumbers;
 		[SerializeField] float m_Value;
-		/// <summary>Clamped to min..max (rounded with wholeNumbers); a change fires onValueChanged.</summary>
+		/// <summary>Clamped to min..max; a change fires onValueChanged.</summary>
 		public float value
 		{
 			get => m_Value;
 			set
 			{
 				float v = Mathf.Clamp(value, Math.Min(minValue, maxValue), Math.Max(minValue, maxValue));
-				if (wholeNumbers) v = Mathf.Round(v);
 				if (v == m_Value) return;
 				m_Value = v;
 				onValueChanged.Invoke(v);
 			}
 		}
-		public float normalizedValue { get => maxValue == minValue ? 0 : (m_Value - minValue) / (maxValue - minValue); set => this.value = minValue + (maxValue - minValue) * value; }
 	}
 
 	public class InputField : Selectable
@@ -138,20 +115,16 @@ namespace UnityEngine.UI
 		public SubmitEvent onEndEdit = new SubmitEvent();
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
 		public Graphic placeholder;
-		public Text textComponent;
-		public int characterLimit;
 		[SerializeField] string m_Text = "";
-		/// <summary>Setting new text updates the text component and fires onValueChanged.</summary>
+		/// <summary>Setting new text fires onValueChanged.</summary>
 		public string text
 		{
 			get => m_Text;
 			set
 			{
 				value ??= "";
-				if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
 				if (value == m_Text) return;
 				m_Text = value;
-				if (textComponent != null) textComponent.text = value;
 				onValueChanged.Invoke(value);
 			}
 		}
@@ -189,8 +162,6 @@ namespace UnityEngine.Events
 		internal List<Call> persistent = new List<Call>();
 
 		internal void add_persistent(Object target, string method) => persistent.Add(new Call { target = target, method = method });
-		public int GetPersistentEventCount() => persistent.Count;
-		public string GetPersistentMethodName(int index) => persistent[index].method;
 
 		internal UnityEventBase copy(Dictionary<Object, Object> map)
 		{
@@ -220,8 +191,6 @@ namespace UnityEngine.Events
 	{
 		[NonSerialized] List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveListener(UnityAction call) => calls.Remove(call);
-		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke()
 		{
 			invoke_persistent(null, false);
@@ -234,8 +203,6 @@ namespace UnityEngine.Events
 	{
 		[NonSerialized] List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) => calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke(T0 arg0)
 		{
 			invoke_persistent(arg0, true);

@@ -35,7 +35,6 @@ namespace UnityEngine
 		}
 
 		public bool isDone => task.IsCompleted;
-		public float progress => isDone ? 1 : 0;
 		/// <summary>Null on success, else the failure (an HTTP status of 400 or more is one).</summary>
 		public string error => isDone ? err : null;
 		public byte[] bytes => isDone && data != null ? data : new byte[0];
@@ -51,7 +50,6 @@ namespace UnityEngine
 			}
 		}
 		public AudioClip GetAudioClip() => GetAudioClip(true, false);
-		public AudioClip GetAudioClip(bool threeD) => GetAudioClip(threeD, false);
 		public AudioClip GetAudioClip(bool threeD, bool stream)
 		{
 			var clip = AudioClip.from_bytes(Path.GetFileNameWithoutExtension(new Uri(url).LocalPath), bytes);
@@ -59,7 +57,6 @@ namespace UnityEngine
 			else if (err != null) clip.state = AudioDataLoadState.Failed;
 			return clip;
 		}
-		public AudioClip audioClip => GetAudioClip();
 		public void Dispose() { }
 	}
 }
