@@ -6,8 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public sealed class GameObject : Object
 	{
 		internal List<Component> components = new List<Component>();
@@ -15,9 +13,7 @@ namespace UnityEngine
 		public int layer;
 		public string tag { get; set; } = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true) { foreach (var t in components) AddComponent(t); }
 		internal GameObject(string name, bool enter)
 		{
 			this.name = name;
@@ -85,17 +81,15 @@ namespace UnityEngine
 			return false;
 		}
 
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		/// <summary>Calls the method on every MonoBehaviour of this active object; with RequireReceiver a missing
-		/// receiver is logged as an error, as Unity does.</summary>
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		/// <summary>Calls the method on every MonoBehaviour of this active object; a missing receiver is logged
+		/// as an error, as Unity does by default.</summary>
+		public void SendMessage(string methodName, object value)
 		{
 			bool received = false;
 			if (activeInHierarchy)
 				foreach (var c in components.ToArray())
 					if (c is MonoBehaviour mb && Object.alive(mb)) received |= Engine.send(mb, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!received)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 

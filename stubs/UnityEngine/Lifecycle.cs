@@ -83,7 +83,7 @@ namespace UnityEngine
 			foreach (var g in objs)
 			{
 				if (g is T t) l.Add(t);
-				foreach (var c in g.components) if (c is T ct && (all || !(c is Behaviour b) || b.enabled)) l.Add(ct);
+				foreach (var c in g.components) if (c is T ct) l.Add(ct);
 			}
 			if (all) foreach (var a in Resources.cache.Values) if (a is T t && !(a is GameObject)) l.Add(t);
 			return l;

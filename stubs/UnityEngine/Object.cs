@@ -51,7 +51,9 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go) go.transform.root.gameObject.keep = true;
+			if (!go) return;
+			if (go.transform.parent == null) go.keep = true;
+			else Debug.Log("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
 		}
 		public static T FindObjectOfType<T>() where T : Object { var all = FindObjectsOfType<T>(); return all.Length > 0 ? all[0] : null; }
 		public static T[] FindObjectsOfType<T>() where T : Object => Engine.find_all<T>(false).ToArray();
@@ -165,7 +167,7 @@ namespace UnityEngine
 				foreach (var item in (IList)v) { var x = copy_value(item, et, map, depth + 1); r.Add(x == skip ? null : x); }
 				return r;
 			}
-			if ((t.Attributes & TypeAttributes.Serializable) == 0 || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return skip;
+			if ((t.Attributes & TypeAttributes.Serializable) == 0 || t.Assembly == typeof(object).Assembly || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return skip;
 			var n = Activator.CreateInstance(t, true);
 			copy_fields(v, n, map, depth + 1);
 			return n;

@@ -162,7 +162,11 @@ namespace UnityEngine
 				var f = k.GetField(key, all | BindingFlags.DeclaredOnly);
 				if (f != null && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
 				{
-					if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType)) add_calls((UnityEventBase)f.GetValue(target), value, root);
+					if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType))
+					{
+						if (f.GetValue(target) == null) f.SetValue(target, Activator.CreateInstance(f.FieldType));
+						add_calls((UnityEventBase)f.GetValue(target), value, root);
+					}
 					else f.SetValue(target, convert(value, f.FieldType, root));
 					return;
 				}
