@@ -128,7 +128,8 @@ namespace UnityEngine
 		internal static Coroutine start_coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			var c = new Coroutine { owner = owner, root = routine };
-			if (routine == null) { c.done = true; return c; }
+			if (!owner.go.activeInHierarchy) Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+			if (routine == null || !owner.go.activeInHierarchy) { c.done = true; return c; }
 			c.stack.Push(routine);
 			c.step();
 			if (!c.done) coroutines.Add(c);
