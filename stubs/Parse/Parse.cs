@@ -1,0 +1,128 @@
+// Stands in for the Parse .NET SDK: the client setup, the current installation, and objects saved to
+// {Server}classes/{className} over the Parse REST API.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace Parse
+{
+	public class ParseClient
+	{
+		public struct Configuration
+		{
+			public string ApplicationId;
+			public string Server;
+		}
+
+		internal static Configuration configuration;
+		internal static readonly HttpClient http = new HttpClient();
+
+		/// <summary>Sets the application and server, and makes the installation (its id kept in the persistent data folder).</summary>
+		public static void Initialize(Configuration configuration)
+		{
+			ParseClient.configuration = configuration;
+			string id_file = Path.Combine(Application.persistentDataPath, "parse_installation_id");
+			string id = File.Exists(id_file) ? File.ReadAllText(id_file) : Guid.NewGuid().ToString();
+			File.WriteAllText(id_file, id);
+			ParseInstallation installation = new ParseInstallation();
+			installation["installationId"] = id;
+			ParseInstallation.CurrentInstallation = installation;
+		}
+	}
+
+	public class ParseObject
+	{
+		readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+		public string ClassName { get; private set; }
+		public string ObjectId { get; set; }
+
+		public ParseObject(string className)
+		{
+			ClassName = className;
+		}
+
+		public object this[string key]
+		{
+			get { return values[key]; }
+			set { values[key] = value; }
+		}
+
+		public bool ContainsKey(string key)
+		{
+			return values.ContainsKey(key);
+		}
+
+		/// <summary>
+		/// Creates the object on the server (or updates it once it has an ObjectId) and takes the ObjectId of
+		/// the answer. Unsaved objects it points to are saved first.
+		/// </summary>
+		public async Task SaveAsync()
+		{
+			if (Application.internetReachability == NetworkReachability.NotReachable) {
+				throw new HttpRequestException("The Internet connection appears to be offline.");
+			}
+			Dictionary<string, object> body = new Dictionary<string, object>();
+			foreach (KeyValuePair<string, object> pair in values) {
+				ParseObject pointee = pair.Value as ParseObject;
+				if (pointee != null && pointee.ObjectId == null) {
+					await pointee.SaveAsync();
+				}
+				body[pair.Key] = encode(pair.Value);
+			}
+			string url = ParseClient.configuration.Server.TrimEnd('/') + "/classes/" + ClassName + (ObjectId == null ? string.Empty : "/" + ObjectId);
+			HttpRequestMessage request = new HttpRequestMessage(ObjectId == null ? HttpMethod.Post : HttpMethod.Put, url);
+			request.Headers.Add("X-Parse-Application-Id", ParseClient.configuration.ApplicationId);
+			request.Content = new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
+			HttpResponseMessage response = await ParseClient.http.SendAsync(request);
+			response.EnsureSuccessStatusCode();
+			using (JsonDocument answer = JsonDocument.Parse(await response.Content.ReadAsStringAsync())) {
+				JsonElement id;
+				if (answer.RootElement.TryGetProperty("objectId", out id)) {
+					ObjectId = id.GetString();
+				}
+			}
+		}
+
+		static object encode(object value)
+		{
+			ParseObject pointee = value as ParseObject;
+			if (pointee != null) {
+				return new Dictionary<string, object> { { "__type", "Pointer" }, { "className", pointee.ClassName }, { "objectId", pointee.ObjectId } };
+			}
+			ParseFile file = value as ParseFile;
+			if (file != null) {
+				return new Dictionary<string, object> { { "__type", "File" }, { "name", file.Name }, { "url", file.Url.ToString() } };
+			}
+			return value;
+		}
+	}
+
+	public class ParseInstallation : ParseObject
+	{
+		/// <summary>Null until ParseClient.Initialize.</summary>
+		public static ParseInstallation CurrentInstallation { get; internal set; }
+
+		public ParseInstallation() : base("_Installation")
+		{
+		}
+	}
+
+	/// <summary>A file already on the server, stored in objects as a reference to its name and URL.</summary>
+	public class ParseFile
+	{
+		public string Name { get; private set; }
+		public Uri Url { get; private set; }
+
+		public ParseFile(string name, Uri url)
+		{
+			Name = name;
+			Url = url;
+		}
+	}
+}
