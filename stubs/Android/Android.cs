@@ -2,7 +2,6 @@
 // AndroidJavaObject (each C# full name equals the Java name): external storage, intents, URIs, the activity
 // and UnitySendMessage.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -148,41 +147,14 @@ namespace com.unity3d.player
 	{
 		public static android.app.Activity currentActivity = new android.app.Activity();
 
-		static readonly ConcurrentQueue<string[]> messages = new ConcurrentQueue<string[]>();
-		static GameObject pump;
-
-		/// <summary>
-		/// Delivers GameObject.Find(objectName).SendMessage(methodName, message) on the main thread at the next
-		/// frame, as Unity does; callable from any thread.
-		/// </summary>
+		/// <summary>GameObject.Find(objectName).SendMessage(methodName, message); call on the main thread.</summary>
 		public static void UnitySendMessage(string objectName, string methodName, string message)
 		{
-			messages.Enqueue(new[] { objectName, methodName, message });
-		}
-
-		/// <summary>Makes sure the object delivering messages exists; call on the main thread.</summary>
-		internal static void ensure_pump()
-		{
-			if (pump == null) {
-				pump = new GameObject("UnityPlayer");
-				pump.AddComponent<MessagePump>();
-				UnityEngine.Object.DontDestroyOnLoad(pump);
-			}
-		}
-
-		internal class MessagePump : MonoBehaviour
-		{
-			void Update()
-			{
-				string[] m;
-				while (messages.TryDequeue(out m)) {
-					GameObject target = GameObject.Find(m[0]);
-					if (target != null) {
-						target.SendMessage(m[1], m[2]);
-					} else {
-						Debug.Log("UnitySendMessage: no object " + m[0]);
-					}
-				}
+			GameObject target = GameObject.Find(objectName);
+			if (target != null) {
+				target.SendMessage(methodName, message);
+			} else {
+				Debug.Log("UnitySendMessage: no object " + objectName);
 			}
 		}
 	}

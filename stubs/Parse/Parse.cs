@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -37,6 +38,7 @@ namespace Parse
 
 	public class ParseObject
 	{
+		static readonly JsonSerializerOptions json_options = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 		readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
 		public string ClassName { get; private set; }
@@ -78,7 +80,7 @@ namespace Parse
 			string url = ParseClient.configuration.Server.TrimEnd('/') + "/classes/" + ClassName + (ObjectId == null ? string.Empty : "/" + ObjectId);
 			HttpRequestMessage request = new HttpRequestMessage(ObjectId == null ? HttpMethod.Post : HttpMethod.Put, url);
 			request.Headers.Add("X-Parse-Application-Id", ParseClient.configuration.ApplicationId);
-			request.Content = new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
+			request.Content = new StringContent(JsonSerializer.Serialize(body, json_options), Encoding.UTF8, "application/json");
 			HttpResponseMessage response = await ParseClient.http.SendAsync(request);
 			response.EnsureSuccessStatusCode();
 			using (JsonDocument answer = JsonDocument.Parse(await response.Content.ReadAsStringAsync())) {

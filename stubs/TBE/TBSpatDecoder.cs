@@ -47,9 +47,7 @@ namespace TBE
 		{
 			if (loadTriggerType == TriggerType.Start) {
 				load();
-				if (playTriggerType == TriggerType.Start) {
-					play();
-				}
+				playing = loaded && playTriggerType == TriggerType.Start;
 			}
 		}
 
