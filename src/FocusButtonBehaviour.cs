@@ -58,14 +58,14 @@ public class FocusButtonBehaviour : MonoBehaviour, IPointerClickHandler
 	void LateUpdate()
 	{
 		bool active = is_gazed();
-		float before = focus.current_filling();
+		FocusState before = focus.state;
 		focus.update(active);
 
 		if (active)
 		{
 			call(on_focus_filling);
 		}
-		else if (before > 0.0f)
+		else if (before is FocusStateDecrease || focus.state is FocusStateDecrease)
 		{
 			call(on_focus_draining);
 		}

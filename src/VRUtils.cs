@@ -75,7 +75,7 @@ public class VRUtils
 			GameObject cube = Resources.Load("Prefabs/screens/" + type + "_" + side) as GameObject;
 			foreach (MeshFilter face in cube.GetComponentsInChildren<MeshFilter>(true))
 			{
-				face.mesh = face_mesh(cube_faces[face.name.Substring(face.name.LastIndexOf('_') + 1)]);
+				face.sharedMesh = face_mesh(cube_faces[face.name.Substring(face.name.LastIndexOf('_') + 1)]);
 			}
 			return cube;
 		}
@@ -95,7 +95,7 @@ public class VRUtils
 		bool half = type == VRType.Single180 || type == VRType.LeftRight180 || type == VRType.TopBottom180;
 
 		GameObject sphere = Resources.Load("Prefabs/screens/sphere_" + side) as GameObject;
-		sphere.GetComponent<MeshFilter>().mesh = sphere_mesh(half ? Mathf.PI : 2 * Mathf.PI, area);
+		sphere.GetComponent<MeshFilter>().sharedMesh = sphere_mesh(half ? Mathf.PI : 2 * Mathf.PI, area);
 		return sphere;
 	}
 
