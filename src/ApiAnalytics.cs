@@ -31,7 +31,7 @@ public class ApiAnalytics
         }
     }
     
-    static string end_point = "https://analytics.example/v1/activity";
+    static string end_point { get { return Core.get_instance().analytics_url + "/activity"; } }
 
     public ApiAnalytics() {}
 

@@ -9,7 +9,7 @@ public class ElravexAdManager
     /// The ad list is read from this script's response; force_finish() covers a failed or empty
     /// load.
     /// </summary>
-    static string advertisement_url = "https://script.google.com/macros/s/YOUR_SCRIPT_ID/exec";
+    static string advertisement_url { get { return Core.get_instance().ad_list_url; } }
     public List<ElravexAd> advertisements;
 
     public static ElravexAdManager instance;
