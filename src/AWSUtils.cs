@@ -26,7 +26,7 @@ public class AWSUtils
 
 	/// <summary>
 	/// Puts the file at local_path under the key remote_path, in the background; a failure is
-	/// only logged. The body goes as plain bytes (no chunk encoding, no payload signing).
+	/// only logged. The body goes as plain bytes (no chunk encoding, no checksum trailer).
 	/// </summary>
 	public void upload(string local_path, string remote_path)
 	{
@@ -41,7 +41,6 @@ public class AWSUtils
 		request.Key = remote_path;
 		request.FilePath = local_path;
 		request.UseChunkEncoding = false;
-		request.DisablePayloadSigning = true;
 
 		client.PutObjectAsync(request).ContinueWith(t =>
 		{
