@@ -134,8 +134,9 @@ public class CacheFileManager
 		{
 			return 1;
 		}
+		// Below 1 until the last completion has been reported.
 		float running = current_job != null ? Mathf.Clamp01(HttpTask.active_pogress) : 0;
-		return (jobs_done + running) / jobs_total;
+		return Mathf.Min((jobs_done + running) / jobs_total, 0.99f);
 	}
 
 	/// <summary>

@@ -10,6 +10,7 @@ using UnityEngine;
 /// <summary>
 /// HTTP requests as tasks of string on one shared client. A non-success status, a lost network
 /// (at once while the device is not reachable) or an error faults the task; cancel(url) cancels it.
+/// The transfer runs off the main thread, whatever context the caller has.
 /// </summary>
 public static class HttpTask
 {
@@ -52,13 +53,13 @@ public static class HttpTask
 			byte[] buffer = new byte[81920];
 			try
 			{
-				using (Stream input = await response.Content.ReadAsStreamAsync(token))
+				using (Stream input = await response.Content.ReadAsStreamAsync(token).ConfigureAwait(false))
 				using (FileStream output = File.Create(part_path))
 				{
 					int count;
-					while ((count = await input.ReadAsync(buffer, 0, buffer.Length, token)) > 0)
+					while ((count = await input.ReadAsync(buffer, 0, buffer.Length, token).ConfigureAwait(false)) > 0)
 					{
-						await output.WriteAsync(buffer, 0, count, token);
+						await output.WriteAsync(buffer, 0, count, token).ConfigureAwait(false);
 						received += count;
 						if (length > 0)
 							active_pogress = (float)received / length;
@@ -99,10 +100,10 @@ public static class HttpTask
 		try
 		{
 			using (HttpRequestMessage request = new HttpRequestMessage(method, url) { Content = content })
-			using (HttpResponseMessage response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, source.Token))
+			using (HttpResponseMessage response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, source.Token).ConfigureAwait(false))
 			{
 				response.EnsureSuccessStatusCode();
-				return await read(response, source.Token);
+				return await read(response, source.Token).ConfigureAwait(false);
 			}
 		}
 		finally
