@@ -16,6 +16,7 @@ namespace UnityEngine
 		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal float until;
+		internal int frame;
 		internal bool done;
 
 		internal bool ready => wait switch
@@ -31,6 +32,7 @@ namespace UnityEngine
 		internal void step()
 		{
 			wait = null;
+			frame = Time.frameCount;
 			while (stack.Count > 0)
 			{
 				IEnumerator e = stack.Peek();
@@ -81,7 +83,7 @@ namespace UnityEngine
 			foreach (var g in objs)
 			{
 				if (g is T t) l.Add(t);
-				foreach (var c in g.components) if (c is T ct && (all || !(c is Behaviour b) || b.enabled)) l.Add(ct);
+				foreach (var c in g.components) if (c is T ct) l.Add(ct);
 			}
 			if (all) foreach (var a in Resources.cache.Values) if (a is T t && !(a is GameObject)) l.Add(t);
 			return l;
@@ -126,7 +128,8 @@ namespace UnityEngine
 		internal static Coroutine start_coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			var c = new Coroutine { owner = owner, root = routine };
-			if (routine == null) { c.done = true; return c; }
+			if (!owner.go.activeInHierarchy) Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+			if (routine == null || !owner.go.activeInHierarchy) { c.done = true; return c; }
 			c.stack.Push(routine);
 			c.step();
 			if (!c.done) coroutines.Add(c);
@@ -226,7 +229,7 @@ namespace UnityEngine
 			{
 				if (!coroutines.Contains(c)) continue;
 				if (!Object.alive(c.owner) || !c.owner.go.activeInHierarchy) { coroutines.Remove(c); continue; }
-				if (!c.ready) continue;
+				if (!c.ready || c.frame == Time.frameCount) continue;
 				c.step();
 				if (c.done) coroutines.Remove(c);
 			}
@@ -237,7 +240,6 @@ namespace UnityEngine
 			GUI.end_pass();
 			end_of_frame();
 			Input.end_frame();
-			Time.frameCount++;
 		}
 
 		internal static void end_of_frame()
