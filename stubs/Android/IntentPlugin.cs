@@ -2,7 +2,6 @@
 // video gallery picker and video thumbnails saved as PNG files.
 using System;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using android.content;
 using com.unity3d.player;
@@ -54,7 +53,9 @@ namespace co.elsator.intentplugin
 				VideoStream video = new VideoStream { path = videoPath };
 				if (video.read()) {
 					Texture2D thumbnail = new Texture2D(96, Math.Max(1, 96 * video.height / video.width));
-					thumbnail.SetPixels(Enumerable.Repeat(Color.gray, thumbnail.width * thumbnail.height).ToArray());
+					for (int i = 0; i < thumbnail.width * thumbnail.height; i++) {
+						thumbnail.SetPixel(i % thumbnail.width, i / thumbnail.width, new Color(0.5f, 0.5f, 0.5f, 1));
+					}
 					Directory.CreateDirectory(Path.GetDirectoryName(savePath));
 					File.WriteAllBytes(savePath, thumbnail.EncodeToPNG());
 				} else {
