@@ -6,6 +6,13 @@ using System.Linq;
 [Serializable]
 public class ElsatorBranding : ElsatorBase
 {	
+	public enum BrandingIndex
+	{
+		grid_content_type = 320,
+		set_label_caption = 321,
+		submit_placeholder = 322
+	}
+
 	public static ElsatorBranding active_branding = null;
 
 	public int branding_level_id = -1;
@@ -151,7 +158,7 @@ public class ElsatorBranding : ElsatorBase
 		return string.Empty;
 	}
 
-	public static bool get_bool(int branding_level_id, bool default_value)
+	public static bool get_bool(int branding_level_id, bool default_value = false)
 	{
 		Debug.Log ("branding_level_id : " + branding_level_id);
 
@@ -176,6 +183,14 @@ public class ElsatorBranding : ElsatorBase
 		} 
 
 		return default_value;
+	}
+
+	/// <summary>
+	/// The configured text, or else the level's placeholder, as a number.
+	/// </summary>
+	public static float get_float(int branding_level_id)
+	{
+		return float.Parse (get_text (branding_level_id, true));
 	}
 
 	public static void on_next_branding()

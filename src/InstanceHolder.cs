@@ -77,7 +77,7 @@ public static class InstanceHolderExtension {
 	public static T GetInstance<T>(this GameObject go) where T : new() {
 		return InstanceHolder.get_instance_from_gameoject<T>(go);
 	}
-	public static void SetInstance<T>(this GameObject go, T instance, bool fill_ui) where T : new() {
+	public static void SetInstance<T>(this GameObject go, T instance, bool fill_ui = false) where T : new() {
 		// Adds a new holder on every call; GetInstance reads the first one found.
 		var instance_holder = go.AddComponent<InstanceHolder>();
 		instance_holder.instance = instance;

@@ -1,0 +1,10 @@
+/// <summary>
+/// Data level with no fields yet.
+/// </summary>
+public class ElsatorPlatformLevel
+{
+	public ElsatorPlatformLevel()
+	{
+
+	}
+}
