@@ -4,8 +4,7 @@ using UnityEngine;
 using simple_json;
 
 /// <summary>
-/// The viewer's state and settings, shared by every screen. The settings file
-/// (Resources/Settings.json) is copied into the fields of the same names when the instance is made.
+/// The viewer's state and settings (Resources/Settings.json), shared by every screen.
 /// </summary>
 public class Core
 {
@@ -87,33 +86,20 @@ public class Core
 
 	protected static Core instance = null;
 
-	private Core()
-	{
-		load_settings();
-		dual_view = is_vr() && !is_googlevr();
-	}
+	private Core() {}
 
+	/// <summary>
+	/// Made from the settings file, whose values fill the fields of the same names.
+	/// </summary>
 	public static Core get_instance()
 	{
 		if (instance == null) {
-			instance = new Core();
+			instance = JsonFill.create_from_resource<Core>("Settings");
 			instance.cache_file_manager = new CacheFileManager();
+			// Headsets other than Cardboard always show one image per eye.
+			instance.dual_view = instance.is_vr() && !instance.is_googlevr();
 		}
 		return instance;
-	}
-
-	/// <summary>
-	/// Copies each value of the settings file into the field of the same name.
-	/// </summary>
-	private void load_settings()
-	{
-		Dictionary<string, object> settings = JsonFill.create_from_resource<Dictionary<string, object>>("Settings");
-		foreach (KeyValuePair<string, object> item in settings) {
-			var field = GetType().GetField(item.Key);
-			if (field != null) {
-				field.SetValue(this, Convert.ChangeType(item.Value, field.FieldType));
-			}
-		}
 	}
 
 	public string persistent_data_path { get { return Application.persistentDataPath; } }
