@@ -83,7 +83,7 @@ namespace UnityEngine
 			foreach (var g in objs)
 			{
 				if (g is T t) l.Add(t);
-				foreach (var c in g.components) if (c is T ct && (all || !(c is Behaviour b) || b.enabled)) l.Add(ct);
+				foreach (var c in g.components) if (c is T ct) l.Add(ct);
 			}
 			if (all) foreach (var a in Resources.cache.Values) if (a is T t && !(a is GameObject)) l.Add(t);
 			return l;
@@ -128,7 +128,8 @@ namespace UnityEngine
 		internal static Coroutine start_coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			var c = new Coroutine { owner = owner, root = routine };
-			if (routine == null) { c.done = true; return c; }
+			if (!owner.go.activeInHierarchy) Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+			if (routine == null || !owner.go.activeInHierarchy) { c.done = true; return c; }
 			c.stack.Push(routine);
 			c.step();
 			if (!c.done) coroutines.Add(c);
