@@ -32,7 +32,7 @@ public static class Server
 	public static List<JsonObject> instructions = new List<JsonObject>();
 
 	static HttpListener listener;
-	static readonly object sync = new object();
+	public static readonly object sync = new object();
 	static readonly Dictionary<string, string> types = new Dictionary<string, string> {
 		{ ".json", "application/json" }, { ".png", "image/png" }, { ".jpg", "image/jpeg" }, { ".jpeg", "image/jpeg" },
 		{ ".mp4", "video/mp4" }, { ".wav", "audio/wav" }, { ".mp3", "audio/mpeg" }, { ".ogg", "audio/ogg" }, { ".txt", "text/plain" } };

@@ -1,0 +1,99 @@
+// Test helper: runs the game as the example host does (its scene builder, real frames) against an
+// in-process server stand-in serving a copy of the sample project.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Viewer
+{
+	public static readonly string base_url;
+	public static readonly string data_folder;
+	static readonly Dictionary<FieldInfo, object> statics = new Dictionary<FieldInfo, object>();
+
+	static Viewer()
+	{
+		string root = Path.Combine(Path.GetTempPath(), "viewer-tests", Guid.NewGuid().ToString("N"));
+		data_folder = Path.Combine(root, "data");
+		copy(Path.Combine(AppContext.BaseDirectory, "data"), data_folder);
+		base_url = Server.start(0, data_folder);
+		// The game's static state as it is before anything runs, restored before each test.
+		foreach (Type t in typeof(Core).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+		{
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
+				statics[f] = f.GetValue(null) is IList list ? copy_list(list) : f.GetValue(null);
+		}
+	}
+
+	static void copy(string from, string to)
+	{
+		Directory.CreateDirectory(to);
+		foreach (string d in Directory.GetDirectories(from, "*", SearchOption.AllDirectories)) Directory.CreateDirectory(d.Replace(from, to));
+		foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) File.Copy(f, f.Replace(from, to), true);
+	}
+
+	static IList copy_list(IList list)
+	{
+		if (list is Array array) return (IList)array.Clone();
+		IList copied = (IList)Activator.CreateInstance(list.GetType());
+		foreach (object item in list) copied.Add(item);
+		return copied;
+	}
+
+	/// <summary>
+	/// A fresh engine and game (the run folder kept when given, as a device keeps its data between
+	/// starts), Core pointed at the server stand-in, then the first scene as the host loads it.
+	/// </summary>
+	public static string start(Action<Core> configure = null, string run_folder = null, bool offline = false)
+	{
+		EngineHost.reset();
+		foreach (var item in statics) item.Key.SetValue(null, item.Value is IList list ? copy_list(list) : item.Value);
+		EngineHost.run_folder = run_folder ?? Path.Combine(Path.GetTempPath(), "viewer-tests", Guid.NewGuid().ToString("N"));
+		EngineHost.scene_builder = Scenes.build;
+		EngineHost.set_offline(offline);
+		Server.requests.Clear();
+		Core core = Core.get_instance();
+		core.api_endpoint = base_url + "/";
+		core.cdn_url = base_url;
+		core.analytics_url = base_url + "/analytics";
+		core.storage_url = base_url + "/storage";
+		core.ad_list_url = base_url + "/ads";
+		core.parse_server_url = base_url + "/parse/";
+		configure?.Invoke(core);
+		SceneManager.LoadScene(parse_base.parse_init_level_name);
+		EngineHost.step();
+		return EngineHost.run_folder;
+	}
+
+	/// <summary>Runs frames (about 60 a second, the code's timers use the wall clock) until done or timeout.</summary>
+	public static bool until(Func<bool> done, int timeout_ms = 10000)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!done())
+		{
+			if (clock.ElapsedMilliseconds > timeout_ms) return false;
+			EngineHost.step();
+			Thread.Sleep(15);
+		}
+		return true;
+	}
+
+	public static void frames(int count) => until(() => count-- <= 0, int.MaxValue);
+
+	public static bool in_scene(string name, int timeout_ms = 10000) => until(() => Application.loadedLevelName == name, timeout_ms);
+
+	public static void press(string name) { Assert.True(EngineHost.press(name), "nothing to press named " + name); EngineHost.step(); }
+
+	public static T find<T>(string name) where T : Component => GameObject.Find(name)?.GetComponent<T>();
+
+	public static List<ServerRequest> received(string path) { lock (Server.sync) return Server.requests.Where(r => r.path == path).ToList(); }
+}
