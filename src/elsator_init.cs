@@ -42,6 +42,14 @@ public class elsator_init : parse_base
 	private void init_events()
 	{
 		EventManager.get_instance().add_callback("on_home", (d) => {
+			// Answering the start-up dialog (DataManager's request) goes on here: once the network
+			// is accepted, the files of folders and brandings are fetched before home.
+			CacheFileRequest request = DataManager.get_instance().download_required();
+			if (Application.loadedLevelName == "elsator_next_dialog" && Core.get_instance().cache_file_manager.allow_career_network && request.required) {
+				CacheFileRequest.active_request = request;
+				Router.get_instance().nagivate("elsator_next_download");
+				return;
+			}
 			Core.get_instance().to_home(false);
 		});
 

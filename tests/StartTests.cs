@@ -8,6 +8,8 @@ public class StartTests
 	{
 		Viewer.start();
 		Assert.True(Viewer.in_scene("elsator_next_dialog"), Application.loadedLevelName);
+		Viewer.press("on_network_on");
+		Assert.True(Viewer.in_scene("elsator_home_list"), Application.loadedLevelName);
 		Assert.Single(Viewer.received("/bundles/sample_bundle"));
 	}
 }

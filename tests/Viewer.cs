@@ -89,7 +89,13 @@ public static class Viewer
 
 	public static void frames(int count) => until(() => count-- <= 0, int.MaxValue);
 
-	public static bool in_scene(string name, int timeout_ms = 10000) => until(() => Application.loadedLevelName == name, timeout_ms);
+	/// <summary>Waits for the scene, then one frame so that its scripts have started.</summary>
+	public static bool in_scene(string name, int timeout_ms = 10000)
+	{
+		bool arrived = until(() => Application.loadedLevelName == name, timeout_ms);
+		EngineHost.step();
+		return arrived;
+	}
 
 	public static void press(string name) { Assert.True(EngineHost.press(name), "nothing to press named " + name); EngineHost.step(); }
 

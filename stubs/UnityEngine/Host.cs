@@ -47,9 +47,12 @@ namespace UnityEngine
 			Engine.frame(context.run);
 		}
 
-		/// <summary>The active objects named name (or matching the path "A/B"), the one the main camera faces most directly first.</summary>
+		/// <summary>The active objects named name (or matching the path "A/B"), the one the main camera faces most directly
+		/// first; "name#N" is the N-th of them in hierarchy order.</summary>
 		static List<GameObject> targets(string name)
 		{
+			int hash = name.LastIndexOf('#'), index = 0;
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out index)) name = name.Substring(0, hash);
 			string[] parts = name.Split('/');
 			var found = Engine.scene_objects(false).Where(g =>
 			{
@@ -57,6 +60,7 @@ namespace UnityEngine
 				for (int i = parts.Length - 1; i >= 0; i--, t = t.parent) if (t == null || t.gameObject.name != parts[i]) return false;
 				return true;
 			}).ToList();
+			if (index > 0) return found.Skip(index - 1).Take(1).ToList();
 			Camera cam = Camera.main;
 			if (cam != null && found.Count > 1)
 			{
