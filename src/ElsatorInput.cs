@@ -44,15 +44,11 @@ public class ElsatorInput: ElsatorBase3d {
 			return;
 		}
 
-		// Offsets are percentages, so 50 becomes a UV coordinate of 0.5 before being mapped onto a
-		// sphere of radius 500.
-		var uv_x = this.offset_x_ratio / 100.0f;
-		var uv_y = this.offset_y_ratio / 100.0f;
-		var position = ElravexUtils.uv_to_spherical(500, uv_x, uv_y);
-
-		link_object = create_input(position, size, parent);
-
 		base.create(parent);
+	}
+
+	public override GameObject create_link(Vector3 position, GameObject parent) {
+		return create_input(position, size, parent);
 	}
 
 	private GameObject create_input(Vector3 position, float size, GameObject parent) {
@@ -94,6 +90,8 @@ public class ElsatorInput: ElsatorBase3d {
 	}
 
 	protected override void on_next() {
+		// on_press hid the button while the destination downloaded.
+		link_object.SetActive (true);
 		update_input_value ();
 		this.update_look_and_feel ();
 		apply_effect ();

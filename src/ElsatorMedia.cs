@@ -221,12 +221,10 @@ public class ElsatorMedia : ElsatorBase
         {
             if (!video_first_frame_ready)
             {
-                // For a video, this returns false until the first frame is ready and true after
-                // that. Every other element returns true right away.
-                return false;
+                return true;
             }
         }
-        return true;
+        return false;
     }
 
 

@@ -13,7 +13,7 @@ public class elsator_base : canvas_base
 	public GameObject spatial_audio_root_object;
 
 	/// <summary>
-	/// -1 until start_current_time.
+	/// -1 until the clock is first started.
 	/// </summary>
 	private int current_time_started_at = -1;
 
@@ -64,9 +64,12 @@ public class elsator_base : canvas_base
 		current_time_started_at = TimeUtils.now_in_milliseconds();
 	}
 
+	/// <summary>
+	/// Counts again from 0 (a looping video's timing starts over).
+	/// </summary>
 	public void reset_current_time()
 	{
-		current_time_started_at = -1;
+		start_current_time();
 	}
 
 	/// <summary>

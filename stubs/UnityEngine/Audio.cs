@@ -36,7 +36,10 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1, spatialBlend;
+		public float spatialBlend;
+		float v = 1;
+		/// <summary>Clamped to 0..1, as Unity does.</summary>
+		public float volume { get => v; set => v = Mathf.Clamp01(value); }
 		public bool loop, spatialize, playOnAwake = true;
 		[NonSerialized] float started_at = -1, paused_pos = -1;
 

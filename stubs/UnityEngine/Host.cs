@@ -74,7 +74,13 @@ namespace UnityEngine
 		/// that has some), or on a GUI button of that label drawn in the last pass. False when nothing took it.</summary>
 		public static bool press(string name)
 		{
-			var go = targets(name).FirstOrDefault();
+			if (deliver(targets(name).FirstOrDefault())) return true;
+			if (GUI.last.Any(l => l.button && l.text == name)) { GUI.clicked.Add(name); return true; }
+			return false;
+		}
+
+		static bool deliver(GameObject go)
+		{
 			for (Transform t = go?.transform; t != null; t = t.parent)
 			{
 				var handlers = t.GetComponents<IPointerClickHandler>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
@@ -83,12 +89,17 @@ namespace UnityEngine
 				foreach (var h in handlers) h.OnPointerClick(e);
 				return true;
 			}
-			if (GUI.last.Any(l => l.button && l.text == name)) { GUI.clicked.Add(name); return true; }
 			return false;
 		}
 
-		/// <summary>A controller click at the gaze: finger/mouse button 0/"Fire1" down during the next frame only.</summary>
-		public static void click() => Input.click();
+		/// <summary>A controller click at the gaze: finger/mouse button 0/"Fire1" down during the next frame only, and
+		/// a pointer click on the collider the gaze hits (as the gaze pointer's input module sends it).</summary>
+		public static void click()
+		{
+			Input.click();
+			Camera cam = Camera.main;
+			if (cam != null && Physics.Raycast(cam.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0f)), out RaycastHit hit)) deliver(hit.collider.gameObject);
+		}
 		/// <summary>Turns the main camera: yaw right, positive pitch up (world rotation Euler(-pitch, yaw, 0)).</summary>
 		public static void look(float yaw, float pitch)
 		{
@@ -140,6 +151,7 @@ namespace UnityEngine
 					case Toggle t: sb.Append(" toggle=").Append(t.isOn ? "on" : "off"); break;
 					case InputField f: sb.Append(" input=\"").Append(f.text).Append('"'); break;
 					case Button _: sb.Append(" [button]"); break;
+					case Renderer m when m.enabled && m.material?.mainTexture != null: sb.Append(" material=").Append(m.material.mainTexture.name); break;
 				}
 			sb.AppendLine();
 			foreach (var ch in g.transform.children) if (ch.gameObject.active_self) dump(ch.gameObject, depth + 1, sb);
