@@ -30,7 +30,7 @@ public static class Viewer
 		{
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
-				statics[f] = f.GetValue(null) is IList list ? copy_list(list) : f.GetValue(null);
+				statics[f] = copy(f.GetValue(null));
 		}
 	}
 
@@ -41,11 +41,14 @@ public static class Viewer
 		foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) File.Copy(f, f.Replace(from, to), true);
 	}
 
-	static IList copy_list(IList list)
+	/// <summary>Collections are copied, so what a test adds to them is gone for the next.</summary>
+	static object copy(object value)
 	{
-		if (list is Array array) return (IList)array.Clone();
-		IList copied = (IList)Activator.CreateInstance(list.GetType());
-		foreach (object item in list) copied.Add(item);
+		if (value is Array array) return array.Clone();
+		if (!(value is IList || value is IDictionary)) return value;
+		object copied = Activator.CreateInstance(value.GetType());
+		if (value is IList list) foreach (object item in list) ((IList)copied).Add(item);
+		else foreach (DictionaryEntry item in (IDictionary)value) ((IDictionary)copied).Add(item.Key, item.Value);
 		return copied;
 	}
 
@@ -56,7 +59,7 @@ public static class Viewer
 	public static string start(Action<Core> configure = null, string run_folder = null, bool offline = false)
 	{
 		EngineHost.reset();
-		foreach (var item in statics) item.Key.SetValue(null, item.Value is IList list ? copy_list(list) : item.Value);
+		foreach (var item in statics) item.Key.SetValue(null, copy(item.Value));
 		EngineHost.run_folder = run_folder ?? Path.Combine(Path.GetTempPath(), "viewer-tests", Guid.NewGuid().ToString("N"));
 		EngineHost.scene_builder = Scenes.build;
 		EngineHost.set_offline(offline);
