@@ -12,6 +12,7 @@ public class elsator_next_simple : elsator_base
 {
 	Slider download_slider;
 	Dictionary<string, RawImage> images = new Dictionary<string, RawImage>();
+	bool gone_on = false;
 
     public override void on_start()
     {
@@ -52,8 +53,14 @@ public class elsator_next_simple : elsator_base
         });
     }
 
+	/// <summary>
+	/// Once per screen: the checks at start and in the same frame's update would otherwise skip
+	/// the following branding.
+	/// </summary>
 	void on_next()
     {
+        if (gone_on) return;
+        gone_on = true;
         ElsatorBranding.on_next_branding();
     }
 
@@ -135,8 +142,6 @@ public class elsator_next_simple : elsator_base
 		if(download_slider != null)
         {
             download_slider.value = Core.get_instance().cache_file_manager.visual_progress();
-			// This check runs every frame, so on_next can be called again on later frames while
-			// progress stays at 1.
 			if(Core.get_instance().cache_file_manager.visual_progress() >= 1.0f)
 			{
 				on_next();
