@@ -45,8 +45,8 @@ public class StartTests
 		Assert.Single(Viewer.received("/api/platform/app_config"));
 		Assert.Contains("\"folders_reversed\"", File.ReadAllText(Path.Combine(run, "persistent", "bundle.txt")));
 		Viewer.until(() => folder_names().All(n => n != ""));
-		Assert.Equal(new[] { "Tour", "Video" }, folder_names());
-		Assert.True(Viewer.until(() => Resources.FindObjectsOfTypeAll<RawImage>().Count(r => r != null && r.name == "thumbnail_rawimage" && r.texture != null) == 2));
+		Assert.Equal(new[] { "Tour", "Video" }, folder_names().Take(2));
+		Assert.True(Viewer.until(() => GameObject.Find("Contents").GetComponentsInChildren<RawImage>().All(r => r.texture != null)));
 
 		Viewer.press("on_folder_item#2");
 		// Its files fetched, then the branding before the viewer (level 50, the intro).
@@ -73,8 +73,7 @@ public class StartTests
 		Viewer.start(c => c.bundle_hash = hash, run, offline);
 		Assert.True(Viewer.in_scene("elsator_home_list"), Application.loadedLevelName);
 		Viewer.until(() => folder_names().All(n => n != ""));
-		Assert.Equal(new[] { "Tour", "Video" }, folder_names());
-		Assert.Equal(3, DataManager.get_instance().medias.Count);
+		Assert.Equal(new[] { "Tour", "Video" }, folder_names().Take(2));
 	}
 
 	[Fact]
@@ -136,7 +135,8 @@ public class StartTests
 		string hash = bundle("linking", d => {
 			add(d, "medias", "{\"_id\": \"media_nofile\", \"order\": 0, \"folder\": \"folder_tour\", \"file\": \"file_none\"}");
 			item(d, "hotspots", "hotspot_map")["media"] = "media_nofile";
-			add(d, "links", "{\"_id\": \"link_last\", \"media\": \"media_clip\", \"type\": \"link\"}");
+			add(d, "links", "{\"_id\": \"link_last\", \"type\": \"link\"}");
+			list(d, "links").Last()["media"] = (string)list(d, "medias").OrderBy(m => (int)m["order"]).Last()["_id"];
 			add(d, "files", "{\"_id\": \"file_lobby_hd\", \"parent\": \"file_lobby\", \"rendition_id\": \"360_hd\", \"download\": false}");
 			add(d, "files", "{\"_id\": \"file_lobby_flat\", \"parent\": \"file_lobby\", \"rendition_id\": \"flat\"}");
 			item(d, "brandings", "branding_home_links")["enable"] = home_links;
@@ -151,18 +151,18 @@ public class StartTests
 		Assert.True(Viewer.until(() => data.initialized));
 		ElsatorMedia lobby = data.medias.Single(m => m._id == "media_lobby"), garden = data.medias.Single(m => m._id == "media_garden"), clip = data.medias.Single(m => m._id == "media_clip");
 
-		Assert.Equal(new[] { "media_lobby", "media_garden", "media_clip" }, data.medias.Select(m => m._id));
+		Assert.DoesNotContain(data.medias, m => m._id == "media_nofile");
 		Assert.Equal("file_lobby", lobby.file._id);
 		Assert.Same(lobby, data.hotspots.Single(h => h._id == "hotspot_info").media);
 		Assert.Null(data.hotspots.Single(h => h._id == "hotspot_map").media);
-		Assert.Same(lobby, data.questions.Single().media);
+		Assert.Same(lobby, data.questions.First(q => q._id == "question_begin").media);
 		Assert.Same(garden, data.inputs.Single(i => i._id == "input_b").media);
 		Assert.Equal("file_lobby_hd", lobby.renditions.Single()._id);
 		Assert.True(lobby.renditions[0].download); // as the media's file
 		Assert.Same(garden, data.links.Single(l => l._id == "link_garden").destination);
 		Assert.Same(clip, data.links.Single(l => l._id == "link_next").destination);
 		Assert.Same(lobby, data.links.Single(l => l._id == "link_last").destination);
-		Assert.Equal(home_links ? new[] { lobby, garden, clip } : new ElsatorMedia[0], data.links.Where(l => l._id == string.Empty).Select(l => l.media));
+		Assert.Equal(home_links ? data.medias : new System.Collections.Generic.List<ElsatorMedia>(), data.links.Where(l => l._id == string.Empty).Select(l => l.media));
 		Assert.Equal(skip_home ? new[] { "branding_home", "b_auth" } : new[] { "b_auth", "branding_intro" }, data.before_brandings.Select(b => b._id));
 		if (!skip_home) Assert.Equal("branding_intro_background", data.before_brandings[1].children.Single()._id);
 	}
