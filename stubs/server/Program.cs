@@ -30,6 +30,8 @@ public static class Server
 	public static List<ServerRequest> requests = new List<ServerRequest>();
 	/// <summary>Remote instructions queued by POST /remote/queue and not yet handed to a poll of /remote.</summary>
 	public static List<JsonObject> instructions = new List<JsonObject>();
+	/// <summary>A content path (e.g. "/content/images/x.png") served slowly, in ten parts 0.2 s apart, as over a poor network.</summary>
+	public static string slow_path;
 
 	static HttpListener listener;
 	public static readonly object sync = new object();
@@ -235,7 +237,7 @@ public static class Server
 			return;
 		}
 		byte[] data = ext == ".json" ? Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{{base_url}}", base_url)) : File.ReadAllBytes(file);
-		reply(c, 200, types.GetValueOrDefault(ext, "application/octet-stream"), data);
+		reply(c, 200, types.GetValueOrDefault(ext, "application/octet-stream"), data, "/" + relative == slow_path ? 10 : 1);
 	}
 
 	static string random_id()
@@ -246,24 +248,30 @@ public static class Server
 
 	static void reply(HttpListenerContext c, int status, string type, string text) => reply(c, status, type, Encoding.UTF8.GetBytes(text));
 
-	static void reply(HttpListenerContext c, int status, string type, byte[] data)
+	static void reply(HttpListenerContext c, int status, string type, byte[] data, int parts = 1)
 	{
 		var r = c.Response;
 		r.StatusCode = status;
 		r.ContentType = type;
 		r.ContentLength64 = data.Length;
-		if (c.Request.HttpMethod != "HEAD") r.OutputStream.Write(data, 0, data.Length);
+		for (int i = 0; i < parts && c.Request.HttpMethod != "HEAD"; i++)
+		{
+			if (i > 0) Thread.Sleep(200);
+			r.OutputStream.Write(data, data.Length * i / parts, data.Length * (i + 1) / parts - data.Length * i / parts);
+			r.OutputStream.Flush();
+		}
 		r.Close();
 	}
 }
 
 static class Program
 {
-	/// <summary>dotnet run --project stubs/server -- [port] [data_folder]</summary>
+	/// <summary>dotnet run --project stubs/server -- [port] [data_folder] [slow content path]</summary>
 	static void Main(string[] args)
 	{
 		int port = args.Length > 0 ? int.Parse(args[0]) : 8765;
 		string url = Server.start(port, args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "data"));
+		Server.slow_path = args.Length > 2 ? args[2] : null;
 		Console.WriteLine("Server stand-in at " + url + "/ with data folder " + Server.data_folder);
 		Thread.Sleep(Timeout.Infinite);
 	}
