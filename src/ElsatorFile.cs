@@ -283,8 +283,7 @@ public class ElsatorFile
         final_path = this.get_external_storage_path();
       }
 
-      // When no copy exists yet, load_and_play runs once in the extract callback and again
-      // unconditionally below, so the callback can also fire twice.
+      // When no copy exists yet, the video plays from the copy once the extraction is done.
       if (this.is_should_be_extract())
       {
         final_path = "file://" + this.get_copied_path();
@@ -297,6 +296,7 @@ public class ElsatorFile
               callback(target);
             }
           });
+          return;
         }
 
       }

@@ -738,6 +738,7 @@ public class elsator_cinema : elsator_base
 		if (ElsatorBranding.get_bool(ElsatorFeature.disableDemo, true)) {
 			return;
 		}
+		add_canvas("canvas_incident", Core.get_instance().is_vr());
 	}
 
 	private void init_events()

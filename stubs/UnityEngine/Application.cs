@@ -25,7 +25,8 @@ namespace UnityEngine
 		public static int targetFrameRate = -1;
 		public static string loadedLevelName => SceneManagement.SceneManager.active;
 
-		static string folder(string name) { string p = Path.GetFullPath(Path.Combine(EngineHost.run_folder, name)); Directory.CreateDirectory(p); return p; }
+		/// <summary>A folder under the run folder; a file already there is kept (a zip at "streaming" stands for the APK).</summary>
+		static string folder(string name) { string p = Path.GetFullPath(Path.Combine(EngineHost.run_folder, name)); if (!File.Exists(p)) Directory.CreateDirectory(p); return p; }
 		public static string persistentDataPath => folder("persistent");
 		public static string temporaryCachePath => folder("cache");
 		public static string streamingAssetsPath => folder("streaming");
