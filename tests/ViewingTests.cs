@@ -14,8 +14,8 @@ public class ViewingTests
 	static GameObject marker(string label) => markers().FirstOrDefault(h => h.label.text.StartsWith(label))?.gameObject;
 	static bool panel_open() => GameObject.Find("StickHotspot(Clone)") != null;
 
-	/// <summary>The home screen after the start-up dialog; the lobby's question is left out (its canvas is
-	/// another job's).</summary>
+	/// <summary>The home screen after the start-up dialog; the lobby's questions are left out (their canvas, another
+	/// job's, would stand before the markers).</summary>
 	static void home()
 	{
 		Viewer.start();
@@ -25,11 +25,19 @@ public class ViewingTests
 		DataManager.get_instance().questions.Clear();
 	}
 
-	static void view(string id, int count)
+	/// <summary>Hotspots, links, actions and inputs of the media (its markers, once all are made).</summary>
+	static int items(string id)
+	{
+		DataManager d = DataManager.get_instance();
+		return new[] { d.hotspots.Cast<ElsatorBase>(), d.links, d.actions, d.inputs }.SelectMany(l => l).Count(i => i.media?._id == id);
+	}
+
+	static void view(string id, int count = -1)
 	{
 		media(id).navigate();
 		Assert.True(Viewer.in_scene("cinema_1"));
-		Assert.True(Viewer.until(() => markers().Length == count), markers().Length + " markers");
+		Assert.True(Viewer.until(() => markers().Length == (count < 0 ? items(id) : count)), markers().Length + " markers");
+		Viewer.frames(2);
 	}
 
 	static void look_at(GameObject go)
@@ -65,12 +73,12 @@ public class ViewingTests
 		Viewer.press("on_next");
 		Assert.True(Viewer.in_scene("cinema_1"));
 		var counts = new System.Collections.Generic.List<int>();
-		Assert.True(Viewer.until(() => { counts.Add(markers().Length); return counts.Last() == 4; }));
+		Assert.True(Viewer.until(() => { counts.Add(markers().Length); return counts.Last() == items("media_lobby"); }));
 		Assert.All(counts.Zip(counts.Skip(1)), c => Assert.InRange(c.Second - c.First, 0, 1));
 
-		Assert.Contains("L0bbyPan01", EngineHost.show("roll"));
-		Assert.Equal(new[] { "Garden", "Info", "Lobby", "Website" }, markers().Select(h => h.label.text).OrderBy(t => t));
-		Assert.Equal(new[] { "icon_action", "icon_home", "icon_hotspot", "icon_link" }, markers().Select(h => h.icon.texture.name).OrderBy(t => t));
+		Assert.True(Viewer.until(() => EngineHost.show("roll").Contains("L0bbyPan01")), EngineHost.show("roll"));
+		foreach (var (label, icon) in new[] { ("Info", "icon_hotspot"), ("Garden", "icon_link"), ("Lobby", "icon_home"), ("Website", "icon_action") })
+			Assert.Equal(icon, marker(label).GetComponent<HotspotHolder>().icon.texture.name);
 		// (u, v) = (30%, 50%) and (50%, 55%) with offset_y 0: yaw 360u, pitch 90 - 180v.
 		foreach (var (label, yaw, pitch) in new[] { ("Info", 108f, 0f), ("Garden", 180f, -9f) })
 		{
@@ -87,17 +95,17 @@ public class ViewingTests
 		home();
 		media("media_lobby").panoramic = "360_3d";
 		Core.get_instance().dual_view = true;
-		view("media_lobby", 8);
+		view("media_lobby", 2 * items("media_lobby"));
 		Assert.Equal(VRUtils.left_eye_layer_id, GameObject.Find("sphere_left(Clone)").layer);
 		Assert.Equal(VRUtils.right_eye_layer_id, GameObject.Find("sphere_right(Clone)").layer);
-		Assert.Equal(4, markers().Count(h => h.gameObject.layer == VRUtils.right_eye_layer_id));
+		Assert.Equal(items("media_lobby"), markers().Count(h => h.gameObject.layer == VRUtils.right_eye_layer_id));
 	}
 
 	[Fact]
 	public void gaze_fills_and_presses_a_hotspot_and_looking_away_fades_its_panels()
 	{
 		home();
-		view("media_lobby", 4);
+		view("media_lobby");
 		look_at(marker("Info"));
 		var clock = System.Diagnostics.Stopwatch.StartNew();
 		Assert.True(Viewer.until(() => Core.get_instance().hotspot_visiblity == 1));
@@ -117,7 +125,7 @@ public class ViewingTests
 	public void a_controller_click_presses_the_action_at_the_gaze_and_on_an_empty_spot_presses_nothing()
 	{
 		home();
-		view("media_lobby", 4);
+		view("media_lobby");
 		int none = 0;
 		Core.get_instance().on_click_none_callback = () => none++;
 		Assert.Contains("OpenURL: https://example.com/", output(() => click(marker("Website"))));
@@ -138,7 +146,7 @@ public class ViewingTests
 	public void a_sticky_hotspot_opens_its_panel_and_closes_by_its_close_button_or_a_second_press()
 	{
 		home();
-		view("media_garden", 5);
+		view("media_garden");
 		GameObject map = marker("Map");
 		look_at(map);
 		Assert.True(Viewer.until(panel_open, 5000));
@@ -162,11 +170,11 @@ public class ViewingTests
 	{
 		home();
 		media("media_clip").timeout = "none";
-		view("media_lobby", 4);
+		view("media_lobby");
 		elsator_cinema cinema = elsator_cinema.active;
 		look_at(marker("Garden"));
 		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_garden", 5000));
-		Assert.True(Viewer.until(() => markers().Length == 5));
+		Assert.True(Viewer.until(() => markers().Length == items("media_garden")));
 		Assert.Same(cinema, elsator_cinema.active);
 		Assert.Null(marker("Info"));
 
@@ -174,7 +182,7 @@ public class ViewingTests
 		Assert.Equal("media_clip", DataManager.get_instance().links.First(l => l._id == "link_next").destination._id);
 		look_at(marker("Clip"));
 		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_clip", 8000));
-		Assert.True(Viewer.until(() => markers().Length == 1));
+		Assert.True(Viewer.until(() => markers().Length == items("media_clip")));
 
 		look_at(marker("Lobby"));
 		Assert.True(Viewer.in_scene("elsator_home_list", 5000), Application.loadedLevelName);
@@ -184,7 +192,7 @@ public class ViewingTests
 	public void inputs_cycle_through_their_states_and_navigate_once_all_are_on_target()
 	{
 		home();
-		view("media_garden", 5);
+		view("media_garden");
 		GameObject a = markers().First(h => h.label.text.StartsWith("0-2-")).gameObject;
 		GameObject b = markers().First(h => h.label.text.StartsWith("0-1-")).gameObject;
 		string label(GameObject go) => go.GetComponent<HotspotHolder>().label.text;
@@ -221,7 +229,7 @@ public class ViewingTests
 		(garden.timeout, garden.timeout_duration, garden.destination) = ("simple", 2000, media("media_lobby"));
 		int shown = 0;
 		EventManager.get_instance().add_callback("scene_shown", d => shown++);
-		view("media_garden", 4);
+		view("media_garden", items("media_garden") - 1);
 
 		Assert.True(Viewer.until(panel_open, 2000));
 		Assert.True(Viewer.until(() => marker("Clip") != null, 2000));
@@ -291,7 +299,7 @@ public class ViewingTests
 		ElsatorFile chime = media("media_lobby").audio;
 		(media("media_lobby").music, media("media_lobby").music_loop) = (chime, false);
 		(media("media_clip").music, media("media_clip").music_spatial, media("media_clip").timeout) = (chime, true, "none");
-		view("media_lobby", 4);
+		view("media_lobby");
 		AudioSource music = GameObject.Find("music").GetComponent<AudioSource>();
 		Assert.True(Viewer.until(() => music.isPlaying));
 		music.time = 0.2f;
@@ -302,7 +310,7 @@ public class ViewingTests
 		Assert.Same(music, GameObject.Find("music").GetComponent<AudioSource>());
 		Assert.InRange(music.time, 0.2f, 2f);
 
-		view("media_clip", 1);
+		view("media_clip");
 		AudioSource music_3d = GameObject.Find("music").GetComponent<AudioSource>();
 		Assert.NotSame(music, music_3d);
 		Assert.Equal(1, music_3d.spatialBlend);
@@ -316,7 +324,7 @@ public class ViewingTests
 		home();
 		ElsatorMedia garden = media("media_garden");
 		garden.spatial_fl = garden.spatial_fr = garden.spatial_bl = garden.spatial_br = media("media_lobby").audio;
-		view("media_garden", 5);
+		view("media_garden");
 		AudioSource source(string name) => GameObject.Find(name).GetComponent<AudioSource>();
 		foreach (var (yaw, fl, fr, br, bl) in new[] { (0f, 1f, 0f, 0f, 0f), (90f, 0f, 1f, 0f, 0f), (180f, 0f, 0f, 1f, 0f), (270f, 0f, 0f, 0f, 1f), (45f, 0.707f, 0.707f, 0f, 0f) })
 		{
@@ -342,7 +350,7 @@ public class ViewingTests
 	public void dragging_a_finger_turns_the_view()
 	{
 		home();
-		view("media_lobby", 4);
+		view("media_lobby");
 		Transform root = GameObject.Find("root_touch").transform;
 		EngineHost.pointer(500, 300, true);
 		Viewer.frames(1);
