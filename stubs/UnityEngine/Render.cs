@@ -51,10 +51,11 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>Pixels exist (black, transparent) from the first SetPixel; a loaded image is not decoded.</summary>
+		/// <summary>Pixels exist (black, transparent) from the first SetPixel; a loaded image is not decoded. Coordinates
+		/// outside the texture repeat, as under Unity's default wrap mode.</summary>
 		public void SetPixel(int x, int y, Color c)
 		{
-			if (x < 0 || y < 0 || x >= w || y >= h) return;
+			x = (x % w + w) % w; y = (y % h + h) % h;
 			if (rgba == null || rgba.Length != w * h * 4) { rgba = new byte[w * h * 4]; source = null; }
 			int i = (y * w + x) * 4;
 			rgba[i] = b8(c.r); rgba[i + 1] = b8(c.g); rgba[i + 2] = b8(c.b); rgba[i + 3] = b8(c.a);

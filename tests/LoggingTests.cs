@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LoggingTests
+{
+	/// <summary>Starts (then runs before_viewer), accepts the network, opens the first folder and passes the intro: the
+	/// viewer on its first media.</summary>
+	static void to_viewer(Action before_viewer = null)
+	{
+		Viewer.start();
+		Assert.True(Viewer.in_scene("elsator_next_dialog"), Application.loadedLevelName);
+		before_viewer?.Invoke();
+		Viewer.press("on_network_on");
+		Assert.True(Viewer.in_scene("elsator_home_list"), Application.loadedLevelName);
+		Viewer.press("on_folder_item");
+		Assert.True(Viewer.in_scene("elsator_next_simple"), Application.loadedLevelName);
+		Viewer.press("on_next");
+		Assert.True(Viewer.in_scene("cinema_1"), Application.loadedLevelName);
+	}
+
+	/// <summary>Presses the marker showing label (or named so), as gaze would, once it is there.</summary>
+	static void press_marker(string label)
+	{
+		int n = 0;
+		Assert.True(Viewer.until(() => (n = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == "on_focus_button_pressed")
+			.ToList().FindIndex(b => b.parent.name == label || b.parent.Find("Label")?.GetComponent<Text>()?.text == label) + 1) > 0), "no marker " + label);
+		Viewer.press("on_focus_button_pressed#" + n);
+	}
+
+	static List<JsonNode> batches() => Viewer.received("/logging").Select(r => JsonNode.Parse(r.body)).ToList();
+	static List<JsonNode> events() => batches().SelectMany(b => b["log_list"].AsArray()).Select(l => l["data"]).ToList();
+	static List<string> pages(string kind) => Viewer.received("/analytics/" + kind).Select(r => System.Web.HttpUtility.ParseQueryString(r.query))
+		.Select(q => q["page"] + "|" + q["screen_name"]).ToList();
+
+	static void queue(string json) => new HttpClient().PostAsync(Viewer.base_url + "/remote/queue", new StringContent(json)).Result.EnsureSuccessStatusCode();
+
+	[Fact]
+	public void listed_events_after_start_are_posted_in_batches_with_the_viewing_ids()
+	{
+		// Executed before the viewer starts: not stored.
+		to_viewer(() => EventManager.get_instance().execute("scene_shown", new LoggingManager.LogData("scene_shown", DataManager.get_instance().medias.First(m => m._id == "media_clip"))));
+		press_marker("Info");
+		press_marker("Garden");
+		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_garden"));
+		press_marker("FocusButtonElsatorInput(Clone)");
+		EngineHost.look(90, 0);
+		Assert.True(Viewer.until(() => events().Any(e => (string)e["event_type"] == "vision_grid_changed") && pages("google").Contains("input_selected|")),
+			string.Join(",", events().Select(e => e["event_type"])));
+
+		var logged = events().Select(e => e["event_type"] + ":" + e["scene_id"] + ":" + e["marker_id"]).ToList();
+		Assert.Equal(new[] { "start_viewer:media_lobby:", "hotspot_selected:media_lobby:hotspot_info", "link_selected:media_lobby:link_garden", "scene_shown:media_garden:", "vision_grid_changed:media_garden:" },
+			logged.Where(l => l != "scene_shown:media_lobby:"));
+		// Executed but not in the list: on_focus_button_pressed and input_selected reach analytics, not the log.
+		Assert.Contains("on_focus_button_pressed|", pages("google"));
+		Assert.All(batches(), b =>
+		{
+			Assert.Equal("sample_package", (string)b["package_hash"]);
+			Assert.Equal("sample_package_" + b["partial_viewing_id"], (string)b["viewing_id"]);
+			Assert.Equal("sample_user", (string)b["user_id"]);
+		});
+		Assert.Single(batches().Select(b => (string)b["viewing_id"]).Distinct());
+	}
+
+	[Fact]
+	public void a_queued_instruction_is_taken_by_the_fifth_submit_and_applied_once()
+	{
+		to_viewer();
+		var shown = DateTime.Now;
+		queue("{\"_id\":\"once\",\"code\":\"change_scene\",\"media\":\"media_garden\"}");
+		queue("{\"_id\":\"once\",\"code\":\"change_scene\",\"media\":\"media_clip\"}");
+		Assert.True(Viewer.until(() => Viewer.received("/remote").Count == 1, 15000));
+		// One submit a second, the instruction poll every fifth.
+		Assert.InRange((DateTime.Now - shown).TotalMilliseconds, 4000, 9000);
+		Assert.Equal("sample_package", (string)JsonNode.Parse(Viewer.received("/remote")[0].body)["package_hash"]);
+		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_garden", 3000));
+
+		// The second poll hands out the same instruction again: not applied.
+		Assert.True(Viewer.until(() => Viewer.received("/remote").Count == 2, 15000));
+		Viewer.frames(30);
+		Assert.Equal("media_garden", ElsatorMedia.active_media._id);
+	}
+
+	[Fact]
+	public void turning_the_head_logs_each_30_degree_cell_once()
+	{
+		to_viewer();
+		// yaw logged as 90 - heading, pitch as 90 * forward.y; each rounded to the nearest 30, a negative yaw wrapped.
+		foreach (var (yaw, pitch) in new[] { (46f, 0f), (47f, 0f), (44f, 0f), (120f, 0f), (0f, 29f), (0f, 31f), (0f, -31f) })
+		{
+			EngineHost.look(yaw, pitch);
+			Viewer.frames(2);
+		}
+		var expected = new[] { "x0_y30", "x0_y60", "x0_y330", "x30_y90", "x60_y90", "x-60_y90" };
+		Func<List<string>> keys = () => events().Where(e => (string)e["event_type"] == "vision_grid_changed").Select(e => (string)e["vision"]["key"]).ToList();
+		Assert.True(Viewer.until(() => keys().Count >= expected.Length, 5000), string.Join(",", keys()));
+		Assert.Equal(expected, keys());
+	}
+
+	[Fact]
+	public void with_the_heatmap_on_leaving_a_media_writes_and_uploads_its_head_samples()
+	{
+		to_viewer();
+		press_marker("Garden");
+		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_garden"));
+		EngineHost.look(90, 0);
+		Viewer.until(() => false, 1200);
+		// The samples drawn as white points on black.
+		byte[] png = Log.loggin_generate().EncodeToPNG(), pixels = new byte[128 * (256 * 4 + 1)];
+		new ZLibStream(new MemoryStream(png, 41, png.Length - 41), CompressionMode.Decompress).ReadExactly(pixels);
+		Assert.Contains(pixels.Chunk(256 * 4 + 1).SelectMany(row => row.Skip(1).Chunk(4)), p => p[0] == 255);
+
+		press_marker("Clip");
+		Func<ServerRequest> put = () => { lock (Server.sync) return Server.requests.FirstOrDefault(r => r.method == "PUT" && r.path.Contains("_media_garden_")); };
+		Assert.True(Viewer.until(() => put() != null, 10000));
+		string file = Directory.GetFiles(Application.persistentDataPath, "head_tracking_log_*.txt").Single(f => File.ReadAllText(f).Contains("\"media\":\"media_garden\""));
+		var log = JsonNode.Parse(File.ReadAllText(file));
+		var t = log["samples"].AsArray().Select(s => (int)s["t"]).ToList();
+		Assert.True(t.Count >= 2, File.ReadAllText(file));
+		Assert.All(t.Zip(t.Skip(1)), p => Assert.True(p.Second - p.First >= 500));
+		Assert.Equal("media_garden", (string)log["media"]);
+
+		var now = DateTime.UtcNow;
+		string name = Path.GetFileName(file).Replace("head_tracking_log_", "").Replace(".txt", "");
+		Assert.Equal("/storage/head-tracking/" + now.ToString("yyyyMM") + "/" + now.ToString("dd") + "/sample_user/sample/" + name + "_media_garden_" + SystemInfo.deviceUniqueIdentifier + ".txt", put().path);
+		Assert.Equal(File.ReadAllText(file), put().body);
+	}
+
+	[Fact]
+	public void executed_events_and_branded_pages_reach_google_and_adobe_analytics()
+	{
+		to_viewer();
+		press_marker("Info");
+		EventManager.get_instance().execute("on_file_object", null);
+		ApiAnalytics.Log();
+		Assert.True(Viewer.until(() => Viewer.received("/analytics/activity").Count == 1 && pages("google").Contains("hotspot_selected|")));
+		Viewer.frames(10);
+
+		var google = pages("google");
+		Assert.Contains("on_network_on|", google);
+		Assert.Contains("start_viewer|", google);
+		Assert.Contains("lobby|Sample Tour", google);
+		Assert.Contains("lobby|Sample Tour", pages("adobe"));
+		// UIEventListener's on_network_on_start and the finder's on_file_object are left out.
+		Assert.DoesNotContain(google, p => p.Contains("_start|") || p.StartsWith("on_file_object|"));
+		var activity = JsonNode.Parse(Viewer.received("/analytics/activity")[0].body);
+		Assert.Equal(SystemInfo.deviceUniqueIdentifier, (string)activity["uuid"]);
+		Assert.Equal(DateTime.UtcNow.ToString("yyyyMMdd"), (string)activity["date"]);
+	}
+}
