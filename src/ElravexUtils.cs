@@ -15,8 +15,7 @@ public class ElravexUtils
 	}
 
 	/// <summary>
-	/// The inverse of uv_to_spherical for a direction of any length, in the units its callers read:
-	/// x in percent of the width (0..100, as offset_x_ratio), y in 0..1.
+	/// The inverse of uv_to_spherical for a direction of any length (u, v in 0..1).
 	/// </summary>
 	public static Vector2 spherical_to_uv(Vector3 direction)
 	{
@@ -27,6 +26,6 @@ public class ElravexUtils
 			u += 1.0f;
 		}
 		float v = Mathf.Acos(Mathf.Clamp(d.y, -1.0f, 1.0f)) / Mathf.PI;
-		return new Vector2(u * 100.0f, v);
+		return new Vector2(u, v);
 	}
 }
