@@ -48,10 +48,7 @@ public class BrandingTests : IDisposable
 	[Fact]
 	public void starting_a_media_walks_the_intro_branding_then_starts_the_viewer()
 	{
-		Viewer.start();
-		Assert.True(Viewer.in_scene("elsator_next_dialog"), Application.loadedLevelName);
-		Viewer.press("on_network_on");
-		Assert.True(Viewer.in_scene("elsator_home_list"), Application.loadedLevelName);
+		Viewer.home();
 		Viewer.press("on_folder_item");
 		Assert.True(Viewer.in_scene("elsator_next_simple", 15000), Application.loadedLevelName);
 		Assert.Equal(4, template());

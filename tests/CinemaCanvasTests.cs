@@ -14,26 +14,14 @@ public class CinemaCanvasTests
 {
 	const int lobby = 1, clip = 2, big = 3;
 
-	/// <summary>From the start through the home list's folder item (its first media) into the cinema.</summary>
-	static void to_cinema(int folder, Action<Core> configure = null, string run_folder = null, Action at_start = null)
+	/// <summary>From the start through the home list's folder item (its first media) into the cinema; at_start runs at
+	/// the home list, dialog false on a run folder that accepted the network before.</summary>
+	static void to_cinema(int folder, Action<Core> configure = null, string run_folder = null, Action at_start = null, bool dialog = true)
 	{
-		Viewer.start(configure, run_folder);
-		to("elsator_home_list");
+		Viewer.home(configure, run_folder, dialog: dialog);
 		at_start?.Invoke();
-		Viewer.press("on_folder_item#" + folder);
-		to("elsator_next_simple");
-		Viewer.press("on_next");
-		Assert.True(Viewer.in_scene("cinema_1"), Application.loadedLevelName);
+		Viewer.open_folder(folder);
 		EngineHost.step();
-	}
-
-	/// <summary>To the scene, accepting the network dialog on the way if it asks.</summary>
-	static void to(string scene)
-	{
-		Assert.True(Viewer.until(() => Application.loadedLevelName == scene || active("on_network_on")), Application.loadedLevelName);
-		EngineHost.step();
-		if (active("on_network_on")) Viewer.press("on_network_on");
-		Assert.True(Viewer.in_scene(scene), Application.loadedLevelName);
 	}
 
 	static string text(string name) => Viewer.find<Text>(name)?.text;
@@ -198,7 +186,7 @@ public class CinemaCanvasTests
 			Assert.Empty(Viewer.received("/api/platform/incident_report"));
 
 			// Once copied, the next start plays the copy without extracting again.
-			to_cinema(big, packaged, run);
+			to_cinema(big, packaged, run, dialog: false);
 			Assert.True(Viewer.until(() => ElsatorMedia.active_media.video_first_frame_ready));
 			Assert.False(VideoManager.get_instance().extract_zip_started || active("canvas_progress(Clone)"));
 			Assert.Equal("file://" + copy, player.m_VideoPath);

@@ -22,10 +22,7 @@ public class DownloadTests
 	{
 		if (cached == null)
 		{
-			string run = Viewer.start();
-			Assert.True(Viewer.in_scene("elsator_next_dialog"));
-			Viewer.press("on_network_on");
-			Assert.True(Viewer.in_scene("elsator_home_list"));
+			string run = Viewer.home();
 			Viewer.press("on_folder_item");
 			Assert.True(Viewer.in_scene("elsator_next_simple"));
 			cached = run;
@@ -42,22 +39,9 @@ public class DownloadTests
 	/// <summary>A new session on a cached run folder, in the lobby's viewer with its markers built.</summary>
 	static void in_lobby()
 	{
-		Viewer.start(run_folder: cached_run());
-		Assert.True(Viewer.in_scene("elsator_home_list"));
-		Viewer.press("on_folder_item");
-		Assert.True(Viewer.in_scene("elsator_next_simple"));
-		Viewer.press("on_next");
-		Assert.True(Viewer.in_scene("cinema_1"));
-		Assert.True(Viewer.until(() => marker("Clip") != null));
-	}
-
-	static GameObject marker(string label) => UnityEngine.Object.FindObjectsOfType<HotspotHolder>().FirstOrDefault(h => h.label.text == label)?.gameObject;
-
-	/// <summary>Presses the marker with that label (the N-th of its name).</summary>
-	static void press_marker(string label)
-	{
-		var same = UnityEngine.Object.FindObjectsOfType<HotspotHolder>().Select(h => h.gameObject).Where(g => g.name == marker(label).name).ToList();
-		Viewer.press(marker(label).name + "#" + (same.IndexOf(marker(label)) + 1));
+		Viewer.home(run_folder: cached_run(), dialog: false);
+		Viewer.open_folder();
+		Assert.True(Viewer.until(() => Viewer.marker("Clip") != null));
 	}
 
 	[Fact]
@@ -98,12 +82,8 @@ public class DownloadTests
 	[Fact]
 	public void cached_media_opens_in_a_new_session_without_dialog_or_download()
 	{
-		Viewer.start(run_folder: cached_run());
-		Assert.True(Viewer.in_scene("elsator_home_list"));
-		Viewer.press("on_folder_item");
-		Assert.True(Viewer.in_scene("elsator_next_simple"));
-		Viewer.press("on_next");
-		Assert.True(Viewer.in_scene("cinema_1"));
+		Viewer.home(run_folder: cached_run(), dialog: false);
+		Viewer.open_folder();
 		Viewer.frames(30);
 		Assert.Equal(0, content_requests());
 	}
@@ -115,19 +95,19 @@ public class DownloadTests
 		Server.slow_path = photo;
 		try
 		{
-			press_marker("Photo");
-			Assert.Null(marker("Photo"));
+			Viewer.press_marker("Photo");
+			Assert.Null(Viewer.marker("Photo"));
 			Assert.Equal("This tour needs 0.0 MB. Download now?", text("StickDialog(Clone)/Text"));
 			Viewer.press("ButtonYes");
 			Assert.True(Viewer.until(() => Viewer.find<Slider>("download_slider")?.value > 0));
 			Assert.Matches(@"^Downloading 1/1 \([1-9]\d?%\)$", text("StickDownload(Clone)/Text"));
 			Viewer.press("ButtonNo");
-			Assert.NotNull(marker("Photo"));
+			Assert.NotNull(Viewer.marker("Photo"));
 			Assert.Null(GameObject.Find("StickDownload(Clone)"));
 		}
 		finally { Server.slow_path = null; }
 		// Accepted once: no dialog now. Had the first transfer gone on, this would take its file, not fetch again.
-		press_marker("Photo");
+		Viewer.press_marker("Photo");
 		Assert.Null(GameObject.Find("StickDialog(Clone)"));
 		Assert.True(Viewer.until(() => Viewer.find<RawImage>("image_default").texture?.name == "images_Ph0t0Imag9"));
 		Assert.Equal(2, Viewer.received(photo).Count);
@@ -137,14 +117,8 @@ public class DownloadTests
 	[Fact]
 	public void streaming_video_plays_from_its_downloaded_file()
 	{
-		Viewer.start();
-		Assert.True(Viewer.in_scene("elsator_next_dialog"));
-		Viewer.press("on_network_on");
-		Assert.True(Viewer.in_scene("elsator_home_list"));
-		Viewer.press("on_folder_item#2");
-		Assert.True(Viewer.in_scene("elsator_next_simple"));
-		Viewer.press("on_next");
-		Assert.True(Viewer.in_scene("cinema_1"));
+		Viewer.home();
+		Viewer.open_folder(2);
 		Assert.True(Viewer.until(() => UnityEngine.Object.FindObjectsOfType<RenderHeads.Media.AVProVideo.MediaPlayer>().Any(p => p.m_VideoPath == "file://" + cache("videos_Cl1pVideo3.mp4"))));
 		Assert.Single(Viewer.received("/content/videos/Sm4mPle0XyCl1pVideo3_clip.mp4"));
 	}
@@ -180,12 +154,12 @@ public class DownloadTests
 	public void purchase_dialog_grants_nothing_on_yes_and_shows_the_marker_again_on_no()
 	{
 		in_lobby();
-		press_marker("Clip");
-		Assert.Null(marker("Clip"));
+		Viewer.press_marker("Clip");
+		Assert.Null(Viewer.marker("Clip"));
 		Assert.Equal("Unlock for 4.99EUR?", text("StickDialog(Clone)/Text"));
 		Viewer.press("ButtonNo");
-		Assert.NotNull(marker("Clip"));
-		press_marker("Clip");
+		Assert.NotNull(Viewer.marker("Clip"));
+		Viewer.press_marker("Clip");
 		Viewer.press("ButtonYes");
 		Viewer.frames(30);
 		Assert.Null(GameObject.Find("StickDialog(Clone)"));

@@ -6,35 +6,10 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class LoggingTests
 {
-	/// <summary>Starts (then runs before_viewer), accepts the network, opens the first folder and passes the intro: the
-	/// viewer on its first media.</summary>
-	static void to_viewer(Action before_viewer = null)
-	{
-		Viewer.start();
-		Assert.True(Viewer.in_scene("elsator_next_dialog"), Application.loadedLevelName);
-		before_viewer?.Invoke();
-		Viewer.press("on_network_on");
-		Assert.True(Viewer.in_scene("elsator_home_list"), Application.loadedLevelName);
-		Viewer.press("on_folder_item");
-		Assert.True(Viewer.in_scene("elsator_next_simple"), Application.loadedLevelName);
-		Viewer.press("on_next");
-		Assert.True(Viewer.in_scene("cinema_1"), Application.loadedLevelName);
-	}
-
-	/// <summary>Presses the marker showing label (or named so), as gaze would, once it is there.</summary>
-	static void press_marker(string label)
-	{
-		int n = 0;
-		Assert.True(Viewer.until(() => (n = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == "on_focus_button_pressed")
-			.ToList().FindIndex(b => b.parent.name == label || b.parent.Find("Label")?.GetComponent<Text>()?.text == label) + 1) > 0), "no marker " + label);
-		Viewer.press("on_focus_button_pressed#" + n);
-	}
-
 	static List<JsonNode> batches() => Viewer.received("/logging").Select(r => JsonNode.Parse(r.body)).ToList();
 	static List<JsonNode> events() => batches().SelectMany(b => b["log_list"].AsArray()).Select(l => l["data"]).ToList();
 	static List<string> pages(string kind) => Viewer.received("/analytics/" + kind).Select(r => System.Web.HttpUtility.ParseQueryString(r.query))
@@ -46,11 +21,12 @@ public class LoggingTests
 	public void listed_events_after_start_are_posted_in_batches_with_the_viewing_ids()
 	{
 		// Executed before the viewer starts: not stored.
-		to_viewer(() => EventManager.get_instance().execute("scene_shown", new LoggingManager.LogData("scene_shown", DataManager.get_instance().medias.First(m => m._id == "media_clip"))));
-		press_marker("Info");
-		press_marker("Garden");
+		Viewer.home(at_dialog: () => EventManager.get_instance().execute("scene_shown", new LoggingManager.LogData("scene_shown", DataManager.get_instance().medias.First(m => m._id == "media_clip"))));
+		Viewer.open_folder();
+		Viewer.press_marker("Info");
+		Viewer.press_marker("Garden");
 		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_garden"));
-		press_marker("FocusButtonElsatorInput(Clone)");
+		Viewer.press_marker("FocusButtonElsatorInput(Clone)");
 		EngineHost.look(90, 0);
 		Assert.True(Viewer.until(() => events().Any(e => (string)e["event_type"] == "vision_grid_changed") && pages("google").Contains("input_selected|")),
 			string.Join(",", events().Select(e => e["event_type"])));
@@ -72,7 +48,8 @@ public class LoggingTests
 	[Fact]
 	public void a_queued_instruction_is_taken_by_the_fifth_submit_and_applied_once()
 	{
-		to_viewer();
+		Viewer.home();
+		Viewer.open_folder();
 		var shown = DateTime.Now;
 		queue("{\"_id\":\"once\",\"code\":\"change_scene\",\"media\":\"media_garden\"}");
 		queue("{\"_id\":\"once\",\"code\":\"change_scene\",\"media\":\"media_clip\"}");
@@ -91,7 +68,8 @@ public class LoggingTests
 	[Fact]
 	public void turning_the_head_logs_each_30_degree_cell_once()
 	{
-		to_viewer();
+		Viewer.home();
+		Viewer.open_folder();
 		// yaw logged as 90 - heading, pitch as 90 * forward.y; each rounded to the nearest 30, a negative yaw wrapped.
 		foreach (var (yaw, pitch) in new[] { (46f, 0f), (47f, 0f), (44f, 0f), (120f, 0f), (0f, 29f), (0f, 31f), (0f, -31f) })
 		{
@@ -107,8 +85,9 @@ public class LoggingTests
 	[Fact]
 	public void with_the_heatmap_on_leaving_a_media_writes_and_uploads_its_head_samples()
 	{
-		to_viewer();
-		press_marker("Garden");
+		Viewer.home();
+		Viewer.open_folder();
+		Viewer.press_marker("Garden");
 		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_garden"));
 		EngineHost.look(90, 0);
 		Viewer.until(() => false, 1200);
@@ -117,7 +96,7 @@ public class LoggingTests
 		new ZLibStream(new MemoryStream(png, 41, png.Length - 41), CompressionMode.Decompress).ReadExactly(pixels);
 		Assert.Contains(pixels.Chunk(256 * 4 + 1).SelectMany(row => row.Skip(1).Chunk(4)), p => p[0] == 255);
 
-		press_marker("Clip");
+		Viewer.press_marker("Clip");
 		Func<ServerRequest> put = () => { lock (Server.sync) return Server.requests.FirstOrDefault(r => r.method == "PUT" && r.path.Contains("_media_garden_")); };
 		Assert.True(Viewer.until(() => put() != null, 10000));
 		string file = Directory.GetFiles(Application.persistentDataPath, "head_tracking_log_*.txt").Single(f => File.ReadAllText(f).Contains("\"media\":\"media_garden\""));
@@ -136,8 +115,9 @@ public class LoggingTests
 	[Fact]
 	public void executed_events_and_branded_pages_reach_google_and_adobe_analytics()
 	{
-		to_viewer();
-		press_marker("Info");
+		Viewer.home();
+		Viewer.open_folder();
+		Viewer.press_marker("Info");
 		EventManager.get_instance().execute("on_file_object", null);
 		ApiAnalytics.Log();
 		Assert.True(Viewer.until(() => Viewer.received("/analytics/activity").Count == 1 && pages("google").Contains("hotspot_selected|")));

@@ -23,15 +23,6 @@ public class StartTests
 	static JsonObject item(JsonObject data, string name, string id) => list(data, name).First(i => (string)i["_id"] == id).AsObject();
 	static void add(JsonObject data, string name, string json) => list(data, name).Add(JsonNode.Parse(json));
 
-	/// <summary>Starts online and accepts the start-up network dialog.</summary>
-	static string start_accepted(string hash)
-	{
-		string run = Viewer.start(c => c.bundle_hash = hash);
-		Assert.True(Viewer.in_scene("elsator_next_dialog"), Application.loadedLevelName);
-		Viewer.press("on_network_on");
-		return run;
-	}
-
 	static string[] folder_names() => GameObject.Find("Contents").transform.Cast<Transform>().Select(t => t.Find("name_text").GetComponent<Text>().text).ToArray();
 
 	[Fact]
@@ -39,8 +30,7 @@ public class StartTests
 	{
 		// The folders listed against their order.
 		string hash = bundle("folders_reversed", d => { JsonNode first = list(d, "folders")[0]; list(d, "folders").RemoveAt(0); list(d, "folders").Add(first); });
-		string run = start_accepted(hash);
-		Assert.True(Viewer.in_scene("elsator_home_list"), Application.loadedLevelName);
+		string run = Viewer.home(c => c.bundle_hash = hash);
 		Assert.Single(Viewer.received("/bundles/" + hash));
 		Assert.Single(Viewer.received("/api/platform/app_config"));
 		Assert.Contains("\"folders_reversed\"", File.ReadAllText(Path.Combine(run, "persistent", "bundle.txt")));
@@ -79,8 +69,8 @@ public class StartTests
 	[Fact]
 	public void the_plain_home_starts_the_first_media_on_start_vr()
 	{
-		start_accepted(bundle("home_8", d => item(d, "brandings", "branding_home")["template_level_id"] = 8));
-		Assert.True(Viewer.in_scene("elsator_home"), Application.loadedLevelName);
+		string hash = bundle("home_8", d => item(d, "brandings", "branding_home")["template_level_id"] = 8);
+		Viewer.home(c => c.bundle_hash = hash, home_scene: "elsator_home");
 		Viewer.press("on_start_vr");
 		Assert.Equal("media_lobby", ElsatorMedia.active_media._id);
 		Assert.True(Viewer.in_scene("elsator_next_simple", 20000), Application.loadedLevelName);
@@ -89,12 +79,12 @@ public class StartTests
 	[Fact]
 	public void home_2_shows_its_tagged_images_and_their_faded_off_twins_and_opens_the_about_url()
 	{
-		start_accepted(bundle("home_2", d => {
+		string hash = bundle("home_2", d => {
 			item(d, "brandings", "branding_home")["template_level_id"] = 2;
 			add(d, "brandings", "{\"_id\": \"b_bg\", \"branding_level_id\": 410, \"parent\": \"\", \"file\": \"file_lobby\"}");
 			add(d, "brandings", "{\"_id\": \"b_about\", \"branding_level_id\": 81, \"parent\": \"\", \"text\": \"https://example.com/about\"}");
-		}));
-		Assert.True(Viewer.in_scene("elsator_home_2"), Application.loadedLevelName);
+		});
+		Viewer.home(c => c.bundle_hash = hash, home_scene: "elsator_home_2");
 		RawImage image = Viewer.find<RawImage>("background_image"), off = Viewer.find<RawImage>("background_image_off");
 		Assert.True(Viewer.until(() => image.texture != null && off.texture != null));
 		Assert.Equal("images_L0bbyPan01", image.texture.name);

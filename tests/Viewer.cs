@@ -102,6 +102,51 @@ public static class Viewer
 
 	public static void press(string name) { Assert.True(EngineHost.press(name), "nothing to press named " + name); EngineHost.step(); }
 
+	/// <summary>
+	/// Starts (as start does) and comes to the home screen, home_scene: accepting the start-up network dialog on the way,
+	/// at_dialog run there before the press; with dialog false, on a run folder whose earlier start accepted it, none shows.
+	/// Returns the run folder.
+	/// </summary>
+	public static string home(Action<Core> configure = null, string run_folder = null, Action at_dialog = null, bool dialog = true, string home_scene = "elsator_home_list")
+	{
+		string run = start(configure, run_folder);
+		if (dialog)
+		{
+			Assert.True(in_scene("elsator_next_dialog"), Application.loadedLevelName);
+			at_dialog?.Invoke();
+			press("on_network_on");
+		}
+		Assert.True(in_scene(home_scene), Application.loadedLevelName);
+		return run;
+	}
+
+	/// <summary>From the home list, the n-th folder item (its first media) through the branding before the viewer (reached
+	/// within timeout_ms, its files fetched) into the cinema.</summary>
+	public static void open_folder(int n = 1, int timeout_ms = 10000)
+	{
+		press("on_folder_item#" + n);
+		Assert.True(in_scene("elsator_next_simple", timeout_ms), Application.loadedLevelName);
+		press("on_next");
+		Assert.True(in_scene("cinema_1"), Application.loadedLevelName);
+	}
+
+	/// <summary>The markers of the media in view: its hotspots, links, actions and inputs.</summary>
+	public static HotspotHolder[] markers() => UnityEngine.Object.FindObjectsOfType<HotspotHolder>();
+
+	static bool shows(HotspotHolder marker, string label) => marker != null && (marker.label.text == label || marker.name == label);
+
+	/// <summary>The first marker showing label (or named so), null when none is active.</summary>
+	public static GameObject marker(string label) => markers().FirstOrDefault(h => shows(h, label))?.gameObject;
+
+	/// <summary>Presses the button (on_focus_button_pressed) of the marker showing label (or named so), once it is there.</summary>
+	public static void press_marker(string label)
+	{
+		int n = 0;
+		Assert.True(until(() => (n = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == "on_focus_button_pressed").ToList()
+			.FindIndex(b => shows(b.parent?.GetComponent<HotspotHolder>(), label)) + 1) > 0), "no marker " + label);
+		press("on_focus_button_pressed#" + n);
+	}
+
 	public static T find<T>(string name) where T : Component => GameObject.Find(name)?.GetComponent<T>();
 
 	public static List<ServerRequest> received(string path) { lock (Server.sync) return Server.requests.Where(r => r.path == path).ToList(); }

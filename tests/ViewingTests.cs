@@ -10,18 +10,13 @@ using Xunit;
 public class ViewingTests
 {
 	static ElsatorMedia media(string id) => DataManager.get_instance().medias.First(m => m._id == id);
-	static HotspotHolder[] markers() => UnityEngine.Object.FindObjectsOfType<HotspotHolder>();
-	static GameObject marker(string label) => markers().FirstOrDefault(h => h.label.text.StartsWith(label))?.gameObject;
 	static bool panel_open() => GameObject.Find("StickHotspot(Clone)") != null;
 
 	/// <summary>The home screen after the start-up dialog; the lobby's questions are left out (their canvas, another
 	/// job's, would stand before the markers).</summary>
 	static void home()
 	{
-		Viewer.start();
-		Assert.True(Viewer.in_scene("elsator_next_dialog"), Application.loadedLevelName);
-		Viewer.press("on_network_on");
-		Assert.True(Viewer.in_scene("elsator_home_list"), Application.loadedLevelName);
+		Viewer.home();
 		DataManager.get_instance().questions.Clear();
 	}
 
@@ -36,7 +31,7 @@ public class ViewingTests
 	{
 		media(id).navigate();
 		Assert.True(Viewer.in_scene("cinema_1"));
-		Assert.True(Viewer.until(() => markers().Length == (count < 0 ? items(id) : count)), markers().Length + " markers");
+		Assert.True(Viewer.until(() => Viewer.markers().Length == (count < 0 ? items(id) : count)), Viewer.markers().Length + " markers");
 		Viewer.frames(2);
 	}
 
@@ -68,24 +63,21 @@ public class ViewingTests
 	public void a_media_opens_in_the_cinema_with_its_screen_and_one_marker_per_frame()
 	{
 		home();
-		Viewer.press("on_folder_item");
-		Assert.True(Viewer.in_scene("elsator_next_simple", 15000), Application.loadedLevelName);
-		Viewer.press("on_next");
-		Assert.True(Viewer.in_scene("cinema_1"));
+		Viewer.open_folder(timeout_ms: 15000);
 		var counts = new System.Collections.Generic.List<int>();
-		Assert.True(Viewer.until(() => { counts.Add(markers().Length); return counts.Last() == items("media_lobby"); }));
+		Assert.True(Viewer.until(() => { counts.Add(Viewer.markers().Length); return counts.Last() == items("media_lobby"); }));
 		Assert.All(counts.Zip(counts.Skip(1)), c => Assert.InRange(c.Second - c.First, 0, 1));
 
 		Assert.True(Viewer.until(() => EngineHost.show("roll").Contains("L0bbyPan01")), EngineHost.show("roll"));
 		foreach (var (label, icon) in new[] { ("Info", "icon_hotspot"), ("Garden", "icon_link"), ("Lobby", "icon_home"), ("Website", "icon_action") })
-			Assert.Equal(icon, marker(label).GetComponent<HotspotHolder>().icon.texture.name);
+			Assert.Equal(icon, Viewer.marker(label).GetComponent<HotspotHolder>().icon.texture.name);
 		// (u, v) = (30%, 50%) and (50%, 55%) with offset_y 0: yaw 360u, pitch 90 - 180v.
 		foreach (var (label, yaw, pitch) in new[] { ("Info", 108f, 0f), ("Garden", 180f, -9f) })
 		{
-			Vector3 d = marker(label).transform.position.normalized;
+			Vector3 d = Viewer.marker(label).transform.position.normalized;
 			Assert.Equal(yaw, (Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg + 360) % 360, 1);
 			Assert.Equal(pitch, (float)Math.Asin(d.y) * Mathf.Rad2Deg, 1);
-			Assert.Equal(0.8f, marker(label).transform.localScale.x, 3);
+			Assert.Equal(0.8f, Viewer.marker(label).transform.localScale.x, 3);
 		}
 	}
 
@@ -98,7 +90,7 @@ public class ViewingTests
 		view("media_lobby", 2 * items("media_lobby"));
 		Assert.Equal(VRUtils.left_eye_layer_id, GameObject.Find("sphere_left(Clone)").layer);
 		Assert.Equal(VRUtils.right_eye_layer_id, GameObject.Find("sphere_right(Clone)").layer);
-		Assert.Equal(items("media_lobby"), markers().Count(h => h.gameObject.layer == VRUtils.right_eye_layer_id));
+		Assert.Equal(items("media_lobby"), Viewer.markers().Count(h => h.gameObject.layer == VRUtils.right_eye_layer_id));
 	}
 
 	[Fact]
@@ -106,7 +98,7 @@ public class ViewingTests
 	{
 		home();
 		view("media_lobby");
-		look_at(marker("Info"));
+		look_at(Viewer.marker("Info"));
 		var clock = System.Diagnostics.Stopwatch.StartNew();
 		Assert.True(Viewer.until(() => Core.get_instance().hotspot_visiblity == 1));
 		Assert.InRange(clock.ElapsedMilliseconds, 1000, 5000);
@@ -128,11 +120,11 @@ public class ViewingTests
 		view("media_lobby");
 		int none = 0;
 		Core.get_instance().on_click_none_callback = () => none++;
-		Assert.Contains("OpenURL: https://example.com/", output(() => click(marker("Website"))));
+		Assert.Contains("OpenURL: https://example.com/", output(() => click(Viewer.marker("Website"))));
 		ElsatorAction action = DataManager.get_instance().actions.First();
 		action.method = "phonecall";
 		action.phone_number = "0123";
-		Assert.Contains("OpenURL: tel://0123", output(() => click(marker("Website"))));
+		Assert.Contains("OpenURL: tel://0123", output(() => click(Viewer.marker("Website"))));
 		Assert.Equal(0, none);
 
 		EngineHost.look(0, 80);
@@ -147,7 +139,7 @@ public class ViewingTests
 	{
 		home();
 		view("media_garden");
-		GameObject map = marker("Map");
+		GameObject map = Viewer.marker("Map");
 		look_at(map);
 		Assert.True(Viewer.until(panel_open, 5000));
 		Assert.False(map.activeSelf);
@@ -172,19 +164,19 @@ public class ViewingTests
 		media("media_clip").timeout = "none";
 		view("media_lobby");
 		elsator_cinema cinema = elsator_cinema.active;
-		look_at(marker("Garden"));
+		look_at(Viewer.marker("Garden"));
 		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_garden", 5000));
-		Assert.True(Viewer.until(() => markers().Length == items("media_garden")));
+		Assert.True(Viewer.until(() => Viewer.markers().Length == items("media_garden")));
 		Assert.Same(cinema, elsator_cinema.active);
-		Assert.Null(marker("Info"));
+		Assert.Null(Viewer.marker("Info"));
 
 		// link_next has no destination in the bundle: it leads to the next media.
 		Assert.Equal("media_clip", DataManager.get_instance().links.First(l => l._id == "link_next").destination._id);
-		look_at(marker("Clip"));
+		look_at(Viewer.marker("Clip"));
 		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_clip", 8000));
-		Assert.True(Viewer.until(() => markers().Length == items("media_clip")));
+		Assert.True(Viewer.until(() => Viewer.markers().Length == items("media_clip")));
 
-		look_at(marker("Lobby"));
+		look_at(Viewer.marker("Lobby"));
 		Assert.True(Viewer.in_scene("elsator_home_list", 5000), Application.loadedLevelName);
 	}
 
@@ -193,8 +185,8 @@ public class ViewingTests
 	{
 		home();
 		view("media_garden");
-		GameObject a = markers().First(h => h.label.text.StartsWith("0-2-")).gameObject;
-		GameObject b = markers().First(h => h.label.text.StartsWith("0-1-")).gameObject;
+		GameObject a = Viewer.markers().First(h => h.label.text.StartsWith("0-2-")).gameObject;
+		GameObject b = Viewer.markers().First(h => h.label.text.StartsWith("0-1-")).gameObject;
 		string label(GameObject go) => go.GetComponent<HotspotHolder>().label.text;
 
 		// An icon load that starts while the last one still runs is dropped: each press waits for its icon.
@@ -232,9 +224,9 @@ public class ViewingTests
 		view("media_garden", items("media_garden") - 1);
 
 		Assert.True(Viewer.until(panel_open, 2000));
-		Assert.True(Viewer.until(() => marker("Clip") != null, 2000));
+		Assert.True(Viewer.until(() => Viewer.marker("Clip") != null, 2000));
 		Assert.True(Viewer.until(() => !panel_open(), 2000));
-		Assert.True(Viewer.until(() => marker("Clip") == null, 2000));
+		Assert.True(Viewer.until(() => Viewer.marker("Clip") == null, 2000));
 		Assert.False(panel_open());
 		Assert.Equal("media_garden", ElsatorMedia.active_media._id);
 		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_lobby", 3000));
