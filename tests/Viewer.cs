@@ -63,7 +63,8 @@ public static class Viewer
 		EngineHost.run_folder = run_folder ?? Path.Combine(Path.GetTempPath(), "viewer-tests", Guid.NewGuid().ToString("N"));
 		EngineHost.scene_builder = Scenes.build;
 		EngineHost.set_offline(offline);
-		Server.requests.Clear();
+		// What an earlier test received or queued (remote instructions) is not this one's.
+		lock (Server.sync) { Server.requests.Clear(); Server.instructions.Clear(); }
 		Core core = Core.get_instance();
 		core.api_endpoint = base_url + "/";
 		core.cdn_url = base_url;
