@@ -10,14 +10,14 @@ public class DebugScreenTests
 {
 	public static string run;
 
-	public static void settle(System.Action<Core> configure = null)
+	internal static void settle(System.Action<Core> configure = null)
 	{
 		run = Viewer.start(configure);
 		Assert.True(Viewer.in_scene("elsator_next_dialog"), Application.loadedLevelName);
 	}
 
 	/// <summary>Loads the scene; before is run once its objects are built and before their Start.</summary>
-	public static void open(string scene, System.Action before = null)
+	static void open(string scene, System.Action before = null)
 	{
 		SceneManager.LoadScene(scene);
 		Assert.True(Viewer.until(() => Application.loadedLevelName == scene));
