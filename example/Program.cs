@@ -55,6 +55,14 @@ class Program
 						frame();
 						break;
 					case "look": EngineHost.look(number(w[0]), number(w[1])); break;
+					case "drag":
+						// The finger down at the screen's centre, moved over five frames, then lifted.
+						float x = Screen.width / 2f, y = Screen.height / 2f, dx = number(w[0]), dy = number(w[1]);
+						for (int i = 0; i <= 5; i++) { EngineHost.pointer(x + dx * i / 5, y + dy * i / 5, true); frame(); }
+						EngineHost.pointer(x + dx, y + dy, false);
+						frame();
+						Console.WriteLine("dragged " + a);
+						break;
 					case "show": Console.Write(EngineHost.show(a == "" ? null : a)); break;
 					case "scene": SceneManager.LoadScene(a); frame(); break;
 					case "send": EngineHost.send(w[0], w[1], w.Length > 2 ? w[2] : null); frame(); break;

@@ -206,7 +206,7 @@ public class elsator_cinema : elsator_base
 		}
 		Quaternion rtr = root_touch_object.transform.localRotation;
 		Quaternion r = head_object.transform.rotation;
-		Quaternion q = r * Quaternion.Inverse(rtr);
+		Quaternion q = Quaternion.Inverse(rtr) * r;
 
 		Vector3 forward = (q * Vector3.forward);
 		Quaternion y_q = Quaternion.LookRotation(new Vector3(forward.x, 0.0f, forward.z));

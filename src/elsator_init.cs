@@ -96,12 +96,13 @@ public class elsator_init : parse_base
 	private string next_level()
 	{
 		DataManager data = DataManager.get_instance();
+		// Also offline: checking what is needed registers the files an earlier run left in the cache.
+		CacheFileRequest request = data.download_required();
 		if (!Core.get_instance().is_offline()) {
 			if (data.dialog_required()) {
-				CacheFileRequest.active_request = data.download_required();
+				CacheFileRequest.active_request = request;
 				return "elsator_next_dialog";
 			}
-			CacheFileRequest request = data.download_required();
 			if (request.required) {
 				CacheFileRequest.active_request = request;
 				return "elsator_next_download";

@@ -76,7 +76,15 @@ public class LoggingTests
 			EngineHost.look(yaw, pitch);
 			Viewer.frames(2);
 		}
-		var expected = new[] { "x0_y30", "x0_y60", "x0_y330", "x30_y90", "x60_y90", "x-60_y90" };
+		// A media change turns the root to the heading (90): the grid is then measured against the media's front.
+		EngineHost.look(90, 0);
+		Viewer.frames(2);
+		Viewer.press_marker("Garden");
+		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_garden"));
+		Viewer.frames(2);
+		EngineHost.look(90, -40);
+		Viewer.frames(2);
+		var expected = new[] { "x0_y30", "x0_y60", "x0_y330", "x30_y90", "x60_y90", "x-60_y90", "x0_y0", "x0_y90", "x-60_y90" };
 		Func<List<string>> keys = () => events().Where(e => (string)e["event_type"] == "vision_grid_changed").Select(e => (string)e["vision"]["key"]).ToList();
 		Assert.True(Viewer.until(() => keys().Count >= expected.Length, 5000), string.Join(",", keys()));
 		Assert.Equal(expected, keys());

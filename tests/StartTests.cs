@@ -58,12 +58,19 @@ public class StartTests
 		Assert.Empty(DataManager.get_instance().medias);
 		Assert.Equal("sample_task", DataManager.get_instance().tasks.Single()._id);
 
-		string run = Viewer.start();
-		Assert.True(Viewer.in_scene("elsator_next_dialog"), Application.loadedLevelName);
+		// The files that start fetched are shown from the cache, the device offline too.
+		string run = Viewer.home();
+		Viewer.open_folder();
 		Viewer.start(c => c.bundle_hash = hash, run, offline);
 		Assert.True(Viewer.in_scene("elsator_home_list"), Application.loadedLevelName);
 		Viewer.until(() => folder_names().All(n => n != ""));
 		Assert.Equal(new[] { "Tour", "Video" }, folder_names().Take(2));
+		RawImage thumbnail = GameObject.Find("Contents").GetComponentInChildren<RawImage>();
+		Assert.True(Viewer.until(() => thumbnail.texture != null), "no cached thumbnail");
+		Assert.Equal("images_F0lderTour", thumbnail.texture.name);
+		Viewer.press("on_folder_item#1");
+		Assert.True(Viewer.in_scene("elsator_next_simple"), Application.loadedLevelName);
+		Assert.True(Viewer.until(() => Viewer.find<RawImage>("background_image").texture != null), "no cached intro background");
 	}
 
 	[Fact]

@@ -24,9 +24,9 @@ namespace UnityEngine
 		{
 			try
 			{
-				if (EngineHost.offline) throw new Exception("Cannot resolve destination host");
 				var uri = new Uri(url);
 				if (uri.IsFile) { data = await File.ReadAllBytesAsync(uri.LocalPath); return; }
+				if (EngineHost.offline) throw new Exception("Cannot resolve destination host");
 				using var r = await client.GetAsync(uri);
 				data = await r.Content.ReadAsByteArrayAsync();
 				if ((int)r.StatusCode >= 400) err = (int)r.StatusCode + " " + r.ReasonPhrase;
