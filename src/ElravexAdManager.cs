@@ -6,8 +6,8 @@ using simple_json;
 public class ElravexAdManager
 {
     /// <summary>
-    /// The ad list is read from this script's response; force_finish() covers a failed or empty
-    /// load.
+    /// The ad list is read from the settings' ad list URL (Core.ad_list_url); force_finish() covers
+    /// a failed or empty load.
     /// </summary>
     static string advertisement_url { get { return Core.get_instance().ad_list_url; } }
     public List<ElravexAd> advertisements;

@@ -151,30 +151,14 @@ public class VRUtils
 	}
 
 	/// <summary>
-	/// Guesses a frame's projection and logs it. Name markers win: "180" picks the 180 family,
-	/// "_tb"/"_ou" mark top-bottom and "_lr"/"_sbs" side-by-side stereo (only 180 media come side by
-	/// side). Without markers a square frame is two stacked 2:1 eyes (360 top-bottom) and any other
-	/// frame mono 360; a missing texture is judged by its name alone.
+	/// Guesses a frame's projection from its shape and logs it: a square frame is two stacked 2:1
+	/// eyes (360 top-bottom), any other frame, or none, mono 360. The name is not read.
 	/// </summary>
 	public static VRType classify(Texture2D texture, string name)
 	{
-		string marker = (name ?? string.Empty).ToLower();
-		bool is_180 = marker.Contains("180");
 		VRType type = VRType.Spherical;
 
-		if (marker.Contains("_lr") || marker.Contains("_sbs"))
-		{
-			type = VRType.LeftRight180;
-		}
-		else if (marker.Contains("_tb") || marker.Contains("_ou"))
-		{
-			type = is_180 ? VRType.TopBottom180 : VRType.TopBottomSpherial;
-		}
-		else if (is_180)
-		{
-			type = VRType.Single180;
-		}
-		else if (texture != null && Mathf.Abs((float)texture.width / texture.height - 1.0f) < 0.1f)
+		if (texture != null && Mathf.Abs((float)texture.width / texture.height - 1.0f) < 0.1f)
 		{
 			type = VRType.TopBottomSpherial;
 		}

@@ -59,11 +59,6 @@ namespace android.net
 		{
 			return text;
 		}
-
-		public string toString()
-		{
-			return text;
-		}
 	}
 }
 

@@ -13,8 +13,6 @@ namespace co.elsator.intentplugin
 	public class IntentPlugin
 	{
 		static int volume = 7;
-		/// <summary>The last path picked in the gallery; the external storage folder until then.</summary>
-		static string path;
 
 		public static void volumeRaise()
 		{
@@ -34,7 +32,7 @@ namespace co.elsator.intentplugin
 
 		public static string getPath()
 		{
-			return path ?? (path = android.os.Environment.getExternalStorageDirectory().getAbsolutePath());
+			return android.os.Environment.getExternalStorageDirectory().getAbsolutePath();
 		}
 
 		public static void openGallery()

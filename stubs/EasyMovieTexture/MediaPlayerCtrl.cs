@@ -120,8 +120,6 @@ public class MediaPlayerCtrl : MonoBehaviour
 
 	bool is_ready { get { return state != MEDIAPLAYER_STATE.NOT_READY && state != MEDIAPLAYER_STATE.ERROR; } }
 
-	public int GetSeekPosition() { return is_ready ? (int)stream.time_ms : 0; }
-	public int GetDuration() { return is_ready ? (int)stream.duration_ms : 0; }
 	public int GetVideoWidth() { return is_ready ? stream.width : 0; }
 	public int GetVideoHeight() { return is_ready ? stream.height : 0; }
 	public MEDIAPLAYER_STATE GetCurrentState() { return state; }

@@ -61,8 +61,7 @@ namespace Parse
 		}
 
 		/// <summary>
-		/// Creates the object on the server (or updates it once it has an ObjectId) and takes the ObjectId of
-		/// the answer. Unsaved objects it points to are saved first.
+		/// Creates the object on the server and takes the ObjectId of the answer. Unsaved objects it points to are saved first.
 		/// </summary>
 		public async Task SaveAsync()
 		{
@@ -77,8 +76,8 @@ namespace Parse
 				}
 				body[pair.Key] = encode(pair.Value);
 			}
-			string url = ParseClient.configuration.Server.TrimEnd('/') + "/classes/" + ClassName + (ObjectId == null ? string.Empty : "/" + ObjectId);
-			HttpRequestMessage request = new HttpRequestMessage(ObjectId == null ? HttpMethod.Post : HttpMethod.Put, url);
+			string url = ParseClient.configuration.Server.TrimEnd('/') + "/classes/" + ClassName;
+			HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);
 			request.Headers.Add("X-Parse-Application-Id", ParseClient.configuration.ApplicationId);
 			request.Content = new StringContent(JsonSerializer.Serialize(body, json_options), Encoding.UTF8, "application/json");
 			HttpResponseMessage response = await ParseClient.http.SendAsync(request);
@@ -97,10 +96,6 @@ namespace Parse
 			if (pointee != null) {
 				return new Dictionary<string, object> { { "__type", "Pointer" }, { "className", pointee.ClassName }, { "objectId", pointee.ObjectId } };
 			}
-			ParseFile file = value as ParseFile;
-			if (file != null) {
-				return new Dictionary<string, object> { { "__type", "File" }, { "name", file.Name }, { "url", file.Url.ToString() } };
-			}
 			return value;
 		}
 	}
@@ -115,16 +110,8 @@ namespace Parse
 		}
 	}
 
-	/// <summary>A file already on the server, stored in objects as a reference to its name and URL.</summary>
+	/// <summary>A file on the server; the project only checks values for this type.</summary>
 	public class ParseFile
 	{
-		public string Name { get; private set; }
-		public Uri Url { get; private set; }
-
-		public ParseFile(string name, Uri url)
-		{
-			Name = name;
-			Url = url;
-		}
 	}
 }

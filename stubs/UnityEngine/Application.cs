@@ -68,9 +68,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; private set; } = 1920;
-		public static int height { get; private set; } = 1080;
-		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
+		public static int width { get; } = 1920;
+		public static int height { get; } = 1080;
 	}
 
 	/// <summary>This machine's values; there is no GPU, so the graphics device is Unity's null device.</summary>

@@ -47,7 +47,6 @@ namespace UnityEngine
 		/// <summary>Destroys at the end of the current frame (or after t seconds).</summary>
 		public static void Destroy(Object obj) => Destroy(obj, 0);
 		public static void Destroy(Object obj, float t) { if (alive(obj)) Engine.destroy_later(obj, t); }
-		public static void DestroyImmediate(Object obj) { if (alive(obj)) Engine.destroy_now(obj, true); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
