@@ -57,45 +57,55 @@ namespace simple_json
 			type = Nullable.GetUnderlyingType(type) ?? type;
 			switch (token.Type)
 			{
-			case JTokenType.String:
-				string text = (string)token;
-				if (type == typeof(string) || type == typeof(object))
-					value = text;
-				else if (type.IsEnum && Enum.IsDefined(type, text))
-					value = Enum.Parse(type, text);
-				return value != null;
-			case JTokenType.Boolean:
-				if (type == typeof(bool) || type == typeof(object))
-					value = (bool)token;
-				return value != null;
-			case JTokenType.Integer:
-			case JTokenType.Float:
-				object number = ((JValue)token).Value;
-				if (type == typeof(object))
-				{
-					value = number;
+				case JTokenType.String:
+					string text = (string)token;
+					if (type == typeof(string) || type == typeof(object))
+					{
+						value = text;
+					}
+					else if (type.IsEnum && Enum.IsDefined(type, text))
+					{
+						value = Enum.Parse(type, text);
+					}
+					return value != null;
+				case JTokenType.Boolean:
+					if (type == typeof(bool) || type == typeof(object))
+					{
+						value = (bool)token;
+					}
+					return value != null;
+				case JTokenType.Integer:
+				case JTokenType.Float:
+					object number = ((JValue)token).Value;
+					if (type == typeof(object))
+					{
+						value = number;
+						return true;
+					}
+					Type target = type.IsEnum ? Enum.GetUnderlyingType(type) : type;
+					bool real = target == typeof(float) || target == typeof(double) || target == typeof(decimal);
+					bool whole = target.IsPrimitive && target != typeof(bool) && target != typeof(char) && token.Type == JTokenType.Integer;
+					if (!real && !whole)
+					{
+						return false;
+					}
+					try
+					{
+						value = Convert.ChangeType(number, target, CultureInfo.InvariantCulture);
+					}
+					catch (Exception)
+					{
+						return false;
+					}
+					if (type.IsEnum)
+					{
+						value = Enum.ToObject(type, value);
+					}
 					return true;
-				}
-				Type target = type.IsEnum ? Enum.GetUnderlyingType(type) : type;
-				bool real = target == typeof(float) || target == typeof(double) || target == typeof(decimal);
-				bool whole = target.IsPrimitive && target != typeof(bool) && target != typeof(char) && token.Type == JTokenType.Integer;
-				if (!real && !whole)
-					return false;
-				try
-				{
-					value = Convert.ChangeType(number, target, CultureInfo.InvariantCulture);
-				}
-				catch (Exception)
-				{
-					return false;
-				}
-				if (type.IsEnum)
-					value = Enum.ToObject(type, value);
-				return true;
-			case JTokenType.Array:
-				return read_list((JArray)token, type, out value);
-			case JTokenType.Object:
-				return read_object((JObject)token, type, out value);
+				case JTokenType.Array:
+					return read_list((JArray)token, type, out value);
+				case JTokenType.Object:
+					return read_object((JObject)token, type, out value);
 			}
 			return false;
 		}
@@ -105,20 +115,30 @@ namespace simple_json
 			value = null;
 			Type item_type;
 			if (type.IsArray)
+			{
 				item_type = type.GetElementType();
+			}
 			else if (type.IsGenericType && typeof(IList).IsAssignableFrom(type) && !type.IsAbstract)
+			{
 				item_type = type.GetGenericArguments()[0];
+			}
 			else
+			{
 				return false;
+			}
 
 			IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item_type));
 			foreach (JToken item in array)
 			{
 				object item_value;
 				if (item.Type == JTokenType.Null && !item_type.IsValueType)
+				{
 					item_value = null;
+				}
 				else if (!read(item, item_type, out item_value))
+				{
 					return false;
+				}
 				list.Add(item_value);
 			}
 			if (type.IsArray)
@@ -135,7 +155,9 @@ namespace simple_json
 			{
 				IList result = (IList)Activator.CreateInstance(type);
 				foreach (object item in list)
+				{
 					result.Add(item);
+				}
 				value = result;
 			}
 			return true;
@@ -146,9 +168,13 @@ namespace simple_json
 			value = null;
 			if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type.IsAbstract || type.IsInterface
 				|| typeof(IEnumerable).IsAssignableFrom(type) || typeof(UnityEngine.Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type))
+			{
 				return false;
+			}
 			if (!type.IsValueType && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+			{
 				return false;
+			}
 
 			value = Activator.CreateInstance(type, true);
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
@@ -171,14 +197,22 @@ namespace simple_json
 		static JToken write(object obj, HashSet<object> open)
 		{
 			if (obj == null)
+			{
 				return JValue.CreateNull();
+			}
 			Type type = obj.GetType();
 			if (obj is string || type.IsPrimitive || obj is decimal || obj is DateTime)
+			{
 				return new JValue(obj);
+			}
 			if (type.IsEnum)
+			{
 				return new JValue(Convert.ToInt64(obj));
+			}
 			if (!type.IsValueType && !open.Add(obj))
+			{
 				return JValue.CreateNull();
+			}
 
 			JToken result;
 			if (obj is IDictionary)
@@ -187,7 +221,9 @@ namespace simple_json
 				foreach (DictionaryEntry entry in (IDictionary)obj)
 				{
 					if (entry.Value == null || !left_out(entry.Value.GetType()))
+					{
 						dictionary[entry.Key.ToString()] = write(entry.Value, open);
+					}
 				}
 				result = dictionary;
 			}
@@ -197,7 +233,9 @@ namespace simple_json
 				foreach (object item in (IEnumerable)obj)
 				{
 					if (item == null || !left_out(item.GetType()))
+					{
 						array.Add(write(item, open));
+					}
 				}
 				result = array;
 			}
@@ -207,7 +245,9 @@ namespace simple_json
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
 				{
 					if (!left_out(field.FieldType))
+					{
 						fields[field.Name] = write(field.GetValue(obj), open);
+					}
 				}
 				result = fields;
 			}
