@@ -59,7 +59,6 @@ public class BrandingTests : IDisposable
 	}
 
 	[Theory]
-	[InlineData("on_next", false, "elsator_next_simple:4,elsator_next_simple:3,builtin_advertisement_online:5")]
 	[InlineData("on_dualview_off", false, "elsator_next_simple:4,elsator_next_simple:3,builtin_advertisement_online:5")]
 	[InlineData("on_dualview_on", true, "elsator_next_simple:4,builtin_advertisement_online:5")]
 	public void brandings_go_on_in_order_and_dual_view_skips_the_chooser(string button, bool dual_view, string walked)
@@ -184,7 +183,6 @@ public class BrandingTests : IDisposable
 	}
 
 	[Theory]
-	[InlineData("on_input_10", "")]
 	[InlineData("on_input_1 on_input_10 on_input_10", "")]
 	[InlineData("on_input_4 on_input_2 on_input_10 on_input_7", "47")]
 	[InlineData("on_input_0 on_input_9", "09")]

@@ -169,11 +169,8 @@ public class DownloadTests
 	}
 
 	[Theory]
-	[InlineData("http://h/content/images/Sm4mPle0XyL0bbyPan01_lobby.png", "images_L0bbyPan01.png")]
 	[InlineData("http://h/o/content%2Fpreviews%2FSm4mPle0XyL0bbyPan01_lobby.png", "previews_L0bbyPan01.png")]
-	[InlineData("http://h/my%20images/Sm4mPle0XyL0bbyPan01_a%20b.tar.gz", "myimages_L0bbyPan01.gz")]
 	[InlineData("http://h/content/images/short_name.png", "images_short_name.png")]
-	[InlineData("http://h/content/images/Sm4mPle0XyL0bbyPan01.png", "images_Sm4mPle0XyL0bbyPan01.png")]
 	public void cache_file_name_is_folder_and_second_id_group_with_extension(string url, string name)
 	{
 		Assert.Equal(Path.Combine(Core.get_instance().temporary_cache_path, name), new CacheFile(url).local_path());

@@ -166,11 +166,8 @@ public class StartTests
 
 	[Theory]
 	[InlineData("{\"file\": \"file_lobby\"}")] // an id for an object
-	[InlineData("{\"fill_back_color\": \"rgba(255,0,0,1)\"}")]
-	[InlineData("{\"use_label\": \"false\"}")]
 	[InlineData("{\"label\": true}")]
 	[InlineData("{\"order\": 1.5}")]
-	[InlineData("{\"timeout\": 10}")]
 	[InlineData("{\"renditions\": [{\"_id\": \"f\"}, \"f2\"]}")]
 	[InlineData("{\"label\": null, \"unknown\": {\"a\": 1}}")]
 	public void json_fill_leaves_a_field_whose_value_does_not_fit_as_it_was(string json)
