@@ -43,6 +43,7 @@ public class ElsatorBase3d : ElsatorBase
 
 	public bool use_show_start;	
 	public float show_start;
+	private bool show_started = false;
 
 	public bool use_show_end;
 	public float show_end;
@@ -87,6 +88,7 @@ public class ElsatorBase3d : ElsatorBase
 	private void reset_on_create()
 	{
 		should_create = false;
+		show_started = false;
 		play_started = false;
 		play_ended = false;
 	}
@@ -347,8 +349,9 @@ public class ElsatorBase3d : ElsatorBase
 		{
 			if (this.link_object != null) 
 			{
-            	if (this.use_show_start && current_time > (int)this.show_start) 
+            	if (this.use_show_start && !this.show_started && current_time > (int)this.show_start) 
                 {
+					this.show_started = true;
 					this.on_show_start ();
 				}
 
@@ -389,6 +392,11 @@ public class ElsatorBase3d : ElsatorBase
 		if (this.dialog != null) 
 		{
 			this.dialog.destroy ();
+		}
+
+		if (this.dialog_purchase != null) 
+		{
+			this.dialog_purchase.destroy ();
 		}
 
 		if (this.download != null) 

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using LitJson;
 
@@ -114,10 +115,10 @@ public class ElsatorBaseReader
 
             List<string> tryparse_source = new List<string>(rgb.Split(','));
 
-            float r = float.Parse(tryparse_source[0]) / 255f;
-            float g = float.Parse(tryparse_source[1]) / 255f;
-            float b = float.Parse(tryparse_source[2]) / 255f;
-            float a = float.Parse(tryparse_source[3]);
+            float r = float.Parse(tryparse_source[0], CultureInfo.InvariantCulture) / 255f;
+            float g = float.Parse(tryparse_source[1], CultureInfo.InvariantCulture) / 255f;
+            float b = float.Parse(tryparse_source[2], CultureInfo.InvariantCulture) / 255f;
+            float a = float.Parse(tryparse_source[3], CultureInfo.InvariantCulture);
 
             return new Color(r, g, b, a);
         }

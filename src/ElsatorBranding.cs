@@ -51,7 +51,7 @@ public class ElsatorBranding : ElsatorBase
 		} 
 		else 
 		{
-			Debug.Log ("active_media + " + ElsatorMedia.active_media.file.safe_name);
+			Debug.Log ("active_media + " + ElsatorMedia.active_media?.file.safe_name);
 
 			Router.get_instance ().nagivate (this.template_level ().scene_name);
 		} 

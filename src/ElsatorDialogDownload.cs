@@ -19,7 +19,7 @@ public class ElsatorDialogDownload : ElsatorDialog
 	/// Fills in the size text only when the dialog goes from hidden to shown; a second call while
 	/// it is open replaces the callbacks but leaves the text as it was.
 	/// </summary>
-	public void open(CacheFileRequest request, Action on_next, Action on_cancel)
+	public override void open(CacheFileRequest request, Action on_next, Action on_cancel)
 	{
 		this.total_size = request.total;
 

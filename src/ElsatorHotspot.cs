@@ -60,16 +60,15 @@ public class ElsatorHotspot : ElsatorBase3d
   }
 
   /// <summary>
-  /// Opened-panel references are cleared even when the link already exists and the method returns
-  /// early.
+  /// Opened-panel references are kept when the link already exists and the method returns early.
   /// </summary>
   public override void create(GameObject parent = null)
   {
-    reset ();
     if (this.link_object != null)
     {
       return;
     }
+    reset ();
 
     base.create(parent);
 

@@ -61,7 +61,7 @@ public class ElsatorInput: ElsatorBase3d {
 		}, ElsatorBranding.get_float (BrandingFocusButton.SizeIcon), size, "Prefabs/FocusButtonElsatorInput", false, delegate(GameObject target, FocusData focus) {
 			var collider = target.GetComponent<SphereCollider>();
 			collider.radius = size/2;
-			var message = destination.label;
+			var message = destination != null ? destination.label : string.Empty;
 			Core.get_instance().overlay_text = message;
 			Core.get_instance().overlay_visibility = focus.current_filling() * 3;
 		}, delegate(GameObject target, FocusData focus) {
@@ -116,9 +116,8 @@ public class ElsatorInput: ElsatorBase3d {
 		holder.label.text = message;
 		holder.label_shadow.text = message;
 
-		// This scales the current size rather than setting it, so every state change multiplies it
-		// again by icon_size/100.
-		holder.icon.rectTransform.sizeDelta = holder.icon.rectTransform.sizeDelta * icon_size / 100;
+		// The icon is 80 units scaled by icon_size percent, so icon_size 150 gives 120.
+		holder.icon.rectTransform.sizeDelta = new Vector2 (80, 80) * icon_size / 100;
 
 		Debug.Log ("icons [input_value] : ");
 		// icons is indexed by state, so it needs at least input_count entries or this throws.

@@ -51,6 +51,10 @@ public class ElsatorProgress
 			if (this.opened.activeSelf == false) 
             {
                 urls = request.urls;
+                // A panel opened again starts a new request, not the finished one.
+                completed = false;
+                completed_executed = false;
+                downloaded_urls.Clear();
                 // start returns how many files actually need fetching; zero means everything is
                 // already cached, so the panel stays hidden and the next update finishes at once.
                 urls_count_to_download = Core.get_instance().cache_file_manager.start(urls, on_completed, on_progress);

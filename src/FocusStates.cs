@@ -63,9 +63,7 @@ public class FocusStateIdle : FocusState
 	{
 		if (focus.is_active())
 		{
-			// Idle goes to decrease, not increase, on focus; decrease then moves to increase on
-			// its next execute.
-			return new FocusStateDecrease(focus);
+			return new FocusStateIncrease(focus);
 		}
 		return base.execute(focus);
 	}

@@ -36,13 +36,14 @@ public class HotspotAudioBehaviour : MonoBehaviour
 		if(audio_source != null && hotspot != last_hotspot)
 		{
 			last_hotspot = hotspot;
+			// The previous hotspot's clip goes with it, so the new hotspot's audio can be assigned.
+			audio_source.clip = null;
+			audio_source.Stop();
 			
 			if(Core.get_instance().audio_commentary)
 			{
 				audio_source.loop = false;
 
-				// A clip is assigned only when none is loaded, so clear must run before a new
-				// hotspot can play.
 				if(hotspot != null && hotspot.audio != null && audio_source.clip == null && !audio_source.isPlaying)
 				{
 					hotspot.audio.assign_audio(audio_source);

@@ -91,7 +91,7 @@ public class HotspotBehaviour : MonoBehaviour
 			}
 		}
 
-		if(audio_source && Core.get_instance().hotspot_visiblity < 0)
+		if(audio_source && Core.get_instance().hotspot_visiblity <= 0)
 		{
 			audio_path = string.Empty;
 			audio_source.Stop();

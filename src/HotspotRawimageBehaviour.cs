@@ -63,17 +63,20 @@ public class HotspotRawimageBehaviour : HotspotDeferredBehaviour
 					{
 						loading_started();
 
+						// The image is sized from the hotspot it was loaded for, which may have
+						// been cleared or changed by the time it arrives.
+						ElsatorHotspot loaded_hotspot = hotspot;
 						hotspot.image.assign_image(raw_image, true, r =>
 						{
 							if(r.texture != null)
 							{
-								float ratio_width = hotspot.image_size/100.0f;
+								float ratio_width = loaded_hotspot.image_size/100.0f;
 							
 								// The base width is 200, or 320 for non-default layouts, scaled by
 								// image_size percent; e.g. 50 gives 100, and height equals that
 								// width times aspect ratio.
 								float width = 200*ratio_width;
-								if(hotspot.layout != "default")
+								if(loaded_hotspot.layout != "default")
 								{
 									width = 320*ratio_width;
 								}

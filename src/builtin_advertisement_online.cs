@@ -55,12 +55,12 @@ public class builtin_advertisement_online : MonoBehaviour {
 
 	private void update_ad_manager() {
 		if (ElravexAdManager.is_ready () && !verify_started) {
+			verify_started = true;
 			ad = ElravexAdManager.get_ad (ad_key);
 			if (ad == null || !ad.enabled) {
 				EventManager.get_instance().execute("on_next", null);
 			} else {
 				ad_url = ad.url;
-				verify_started = true;
 				verify_url();
 				load_image();
 			}

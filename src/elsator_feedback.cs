@@ -34,6 +34,7 @@ public class elsator_feedback : elsator_base
 		// The wait runs whether or not the save has finished, so the move to the next screen never
 		// waits on the network.
 		if (send_clicked && TimeUtils.elapsed_in_milliseconds(send_clicked_time) > 1000) {
+			send_clicked = false;
 			this.next();
 		}
 	}
@@ -86,7 +87,11 @@ public class elsator_feedback : elsator_base
 		item["fixed"] = false;
 		item.SaveAsync().ContinueWith(t =>
 		{
-			Debug.Log("saved");
+			if (t.IsFaulted) {
+				Debug.LogError("not saved: " + t.Exception.GetBaseException().Message);
+			} else {
+				Debug.Log("saved");
+			}
 		});
 	}
 }

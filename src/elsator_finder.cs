@@ -58,9 +58,9 @@ public class elsator_finder : elsator_base
 		Transform thumbnail_ = file_object.transform.Find("RawImage");
 
 		string name = textObj.gameObject.GetComponent<Text>().text;
-		// Extension is matched by substring anywhere in the name, so a folder whose name holds
-		// ".ts" is treated as a video.
-		if (name.Contains(".mp4") || name.Contains(".3gp") || name.Contains(".ts") || name.Contains(".webm") || name.Contains(".mkv")|| name.Contains(".f4v")|| name.Contains(".avi")|| name.Contains(".flv")) {
+		// A video is one of the files the finder listed, so a folder whose name holds ".ts" is
+		// opened as a folder.
+		if (Core.get_instance().active_file_finder.files.Contains(Core.get_instance().active_file_finder.get_full_path(name))) {
 			play(Core.get_instance().active_file_finder.get_full_path(name));
 		}
 		else {
@@ -121,7 +121,7 @@ public class elsator_finder : elsator_base
 		Transform textObj = file_object.transform.Find("Text");
 		textObj.gameObject.GetComponent<Text>().text = path;
 
-		if (path.Contains(".mp4") || path.Contains(".3gp") || path.Contains(".ts") || path.Contains(".webm") || path.Contains(".mkv")|| path.Contains(".avi")|| path.Contains(".f4v")|| path.Contains(".flv")) {
+		if (Core.get_instance().active_file_finder.files.Contains(Core.get_instance().active_file_finder.get_full_path(path))) {
 			GameObject thumbnail_obj = file_object.transform.Find("RawImage").gameObject;
 			RawImage thumbnail = thumbnail_obj.GetComponent<RawImage>();
 			// Shows a placeholder icon until the thumbnail loader fills in the frame.

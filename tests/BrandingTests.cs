@@ -252,6 +252,35 @@ public class BrandingTests : IDisposable
 	}
 
 	[Fact]
+	public void a_missing_ad_goes_on_once_where_the_screen_stays()
+	{
+		serve_ad("com.elravex.other");
+		start_second();
+		// The screen goes on by an event, so it stays while that event's handler works.
+		EngineHost.scene_builder = name =>
+		{
+			Scenes.build(name);
+			var ad = UnityEngine.Object.FindObjectOfType<builtin_advertisement_online>();
+			if (ad != null) (ad.on_next_level_name, ad.on_next_event_name) = ("", "ad_over");
+		};
+		int over = 0;
+		EventManager.get_instance().add_callback("ad_over", d => over++);
+		SceneManager.LoadScene("builtin_advertisement_online");
+		Assert.True(Viewer.until(() => over > 0, 3000));
+		Viewer.frames(10);
+		Assert.Equal(1, over);
+	}
+
+	[Fact]
+	public void a_branding_opens_before_any_media_is_active()
+	{
+		start_second();
+		Assert.Null(ElsatorMedia.active_media);
+		DataManager.get_instance().before_brandings.First().navigate();
+		Assert.True(Viewer.in_scene("elsator_next_simple"), Application.loadedLevelName);
+	}
+
+	[Fact]
 	public void builtin_ad_checks_its_url_counts_down_and_goes_on_by_itself()
 	{
 		start_second();

@@ -112,6 +112,17 @@ public class DownloadTests
 		Assert.True(Viewer.until(() => Viewer.find<RawImage>("image_default").texture?.name == "images_Ph0t0Imag9"));
 		Assert.Equal(2, Viewer.received(photo).Count);
 		Assert.Single(Directory.GetFiles(Core.get_instance().temporary_cache_path, "images_Ph0t0Imag9*"));
+
+		// Gone from the cache, the file is fetched again by the same panel, which goes on again.
+		File.Delete(cache("images_Ph0t0Imag9.png"));
+		Viewer.press_marker("Photo");
+		Assert.True(Viewer.until(() => Viewer.received(photo).Count == 3 && Viewer.marker("Photo") != null));
+
+		// Opened as any dialog, the download dialog shows itself and its size.
+		ElsatorDialog dialog = new ElsatorDialogDownload(0.5f, 0.5f, null);
+		dialog.open(new CacheFileRequest { total = 5452595 }, null, null);
+		Assert.True(dialog.opened.activeSelf);
+		Assert.Equal("This tour needs 5.2 MB. Download now?", dialog.text.text);
 	}
 
 	[Fact]
@@ -154,7 +165,13 @@ public class DownloadTests
 	public void purchase_dialog_grants_nothing_on_yes_and_shows_the_marker_again_on_no()
 	{
 		in_lobby();
+		// Shown from the start (markers are timed once all are made), so showing it never undoes the hiding a press does.
+		ElsatorLink premium = DataManager.get_instance().links.First(l => l._id == "link_premium");
+		(premium.use_show_start, premium.show_start) = (true, 0);
+		Assert.True(Viewer.until(() => Viewer.marker("Website") != null));
+		Viewer.frames(3);
 		Viewer.press_marker("Clip");
+		Viewer.frames(2);
 		Assert.Null(Viewer.marker("Clip"));
 		Assert.Equal("Unlock for 4.99EUR?", text("StickDialog(Clone)/Text"));
 		Viewer.press("ButtonNo");
@@ -166,6 +183,13 @@ public class DownloadTests
 		Assert.Equal("cinema_1", Application.loadedLevelName);
 		Assert.Equal("media_lobby", ElsatorMedia.active_media._id);
 		Assert.Empty(Viewer.received("/content/videos/Sm4mPle0XyCl1pVideo3_clip.mp4"));
+
+		// The media opened again makes its markers anew, their old dialogs gone: with the network accepted by
+		// the purchase, the new Premium's purchase dialog is the only one.
+		ElsatorMedia.active_media.navigate();
+		Viewer.frames(1);
+		Assert.True(Viewer.until(() => Viewer.marker("Website") != null));
+		Assert.Single(Resources.FindObjectsOfTypeAll<Transform>(), t => t.name == "StickDialog(Clone)");
 	}
 
 	[Theory]

@@ -26,6 +26,15 @@ public class StartTests
 	static string[] folder_names() => GameObject.Find("Contents").transform.Cast<Transform>().Select(t => t.Find("name_text").GetComponent<Text>().text).ToArray();
 
 	[Fact]
+	public void a_colour_reads_alike_where_the_device_writes_decimals_with_a_comma()
+	{
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try { Assert.Equal(0.5f, new ElsatorHotspotReader().text_to_color("rgba(255,128,0,0.5)").a); }
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+	}
+
+	[Fact]
 	public void online_start_caches_the_bundle_lists_the_folders_in_order_and_a_folder_starts_its_first_media()
 	{
 		// The folders listed against their order.

@@ -114,6 +114,43 @@ public class ViewingTests
 	}
 
 	[Fact]
+	public void a_hotspot_panel_cleared_before_its_image_arrives_stays_empty()
+	{
+		home();
+		view("media_lobby");
+		Server.slow_path = "/content/images/Sm4mPle0XyInf0Image4_info.png";
+		try
+		{
+			// The click's gaze frame fades the panel at once; the image comes two seconds later.
+			string said = output(() =>
+			{
+				click(Viewer.marker("Info"));
+				Assert.True(Viewer.until(() => File.Exists(Path.Combine(Core.get_instance().temporary_cache_path, "images_Inf0Image4.png"))));
+				Viewer.frames(10);
+			});
+			Assert.DoesNotContain("Exception", said);
+		}
+		finally { Server.slow_path = null; }
+		Assert.Null(Viewer.find<RawImage>("image_default").texture);
+	}
+
+	[Fact]
+	public void a_hotspot_pressed_straight_after_another_plays_its_own_audio()
+	{
+		home();
+		ElsatorHotspot info = DataManager.get_instance().hotspots.First(h => h._id == "hotspot_info");
+		ElsatorHotspot photo = DataManager.get_instance().hotspots.First(h => h._id == "hotspot_photo");
+		(info.audio, photo.audio, photo.image) = (media("media_lobby").audio, media("media_lobby").audio, null);
+		view("media_lobby");
+		AudioSource source = Viewer.find<AudioSource>("hotspot");
+		info.on_focus_button_pressed(null);
+		Assert.True(Viewer.until(() => source.isPlaying));
+		Assert.True(Viewer.until(() => !source.isPlaying));
+		photo.on_focus_button_pressed(null);
+		Assert.True(Viewer.until(() => source.isPlaying, 3000));
+	}
+
+	[Fact]
 	public void a_controller_click_presses_the_action_at_the_gaze_and_on_an_empty_spot_presses_nothing()
 	{
 		home();
@@ -155,6 +192,11 @@ public class ViewingTests
 		Viewer.press("CloseDefault/on_focus_button_pressed");
 		Assert.False(panel_open());
 		Assert.True(map.activeSelf);
+
+		// Built again while its marker stands, the hotspot keeps its panel.
+		DataManager.get_instance().hotspots.First(h => h._id == "hotspot_map").create(elsator_cinema.active.root_object);
+		Assert.DoesNotContain("Exception", output(() => click(map)));
+		Assert.True(panel_open());
 	}
 
 	[Fact]
@@ -184,6 +226,9 @@ public class ViewingTests
 	public void inputs_cycle_through_their_states_and_navigate_once_all_are_on_target()
 	{
 		home();
+		// A with no destination of its own (B's decides) and a larger icon.
+		ElsatorInput input_a = DataManager.get_instance().inputs.First(i => i._id == "input_a");
+		(input_a.destination, input_a.icon_size) = (null, 150);
 		view("media_garden");
 		GameObject a = Viewer.markers().First(h => h.label.text.StartsWith("0-2-")).gameObject;
 		GameObject b = Viewer.markers().First(h => h.label.text.StartsWith("0-1-")).gameObject;
@@ -192,7 +237,7 @@ public class ViewingTests
 		// An icon load that starts while the last one still runs is dropped: each press waits for its icon.
 		bool icon(int state) => a.GetComponent<HotspotHolder>().icon.texture?.name.Contains("StateIcon" + state) == true;
 		Assert.True(Viewer.until(() => icon(0)));
-		click(a);
+		Assert.DoesNotContain("Exception", output(() => click(a)));
 		Assert.True(Viewer.until(() => label(a) == "0-2-1/3 False" && icon(1), 8000), label(a));
 		Assert.True(a.activeSelf);
 		click(a);
@@ -204,6 +249,7 @@ public class ViewingTests
 		click(a);
 		Viewer.frames(5);
 		Assert.Equal("media_garden", ElsatorMedia.active_media._id);
+		Assert.Equal(new Vector2(120, 120), a.GetComponent<HotspotHolder>().icon.rectTransform.sizeDelta);
 
 		click(b);
 		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_clip", 8000));
@@ -381,9 +427,9 @@ public class ViewingTests
 		(f.on_focus_action, f.on_defocus_action, f.on_filled_action) = (() => focus++, () => defocus++, () => filled++);
 		FocusState run(bool gazed) { EngineHost.step(); Thread.Sleep(15); f.update(gazed); return f.state; }
 
-		Assert.IsType<FocusStateDecrease>(run(true));
 		Assert.IsType<FocusStateIncrease>(run(true));
-		Assert.Equal((1, 1), (focus, defocus));
+		Assert.IsType<FocusStateIncrease>(run(true));
+		Assert.Equal((1, 0), (focus, defocus));
 		Assert.True(Viewer.until(() => run(true) is FocusStatePressed, 3000));
 		run(true);
 		run(true);
