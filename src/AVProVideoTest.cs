@@ -9,7 +9,7 @@ public class AVProVideoTest : MonoBehaviour {
 	void Start () {
 		// The scene needs an object named "sphere", and path is set in the inspector.
 		GameObject target = GameObject.Find("sphere");
-		EasyMovieTextureManager.get_instance ().load_and_play (path, true, true, target, false, false);
+		AVProVideoManager.get_instance ().load_and_play (path, true, true, target, false, false);
 	}
 	
 	// Update is called once per frame

@@ -209,8 +209,7 @@ public class ElsatorFile
       Debug.Log("ElsaTor config_file exists.");
 
       string temp_path = File.ReadAllText(config_file_path);
-      // Only "\n" is stripped, so a trailing "\r" from a CRLF file stays in the path.
-      temp_path = temp_path.Replace("\n", string.Empty);
+      temp_path = temp_path.Replace("\n", string.Empty).Replace("\r", string.Empty);
 
       if (temp_path != string.Empty)
       {

@@ -945,6 +945,14 @@ public class ElsatorMedia : ElsatorBase
             GameObject.Destroy(audio_object);
         }
 
+        foreach (AudioSource source in new AudioSource[] { spatial_fl_source, spatial_fr_source, spatial_br_source, spatial_bl_source })
+        {
+            if (source != null)
+            {
+                GameObject.Destroy(source.gameObject);
+            }
+        }
+
         if(fill_back_object != null)
         {
             GameObject.Destroy(fill_back_object);
@@ -1344,11 +1352,11 @@ public class ElsatorMedia : ElsatorBase
 
     public void do_preload(System.Action callback)
     {
-        // A video calls callback right away. The code then carries on into the branches below, so
-        // callback can run a second time.
+        // A video calls callback right away, without preloading.
         if (element == "video")
         {
             callback();
+            return;
         }
 
 

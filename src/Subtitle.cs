@@ -18,6 +18,11 @@ public class Subtitle {
     {
         // Carriage returns are removed so CRLF files split into the same lines as LF files.
         contents = contents.Replace("\r", string.Empty);
+        // A last block with no line end after it gets one, so that it closes like the others.
+        if (!contents.EndsWith("\n"))
+        {
+            contents += "\n";
+        }
 
         List<string> line_contents = new List<string>(contents.Split('\n'));
 

@@ -27,9 +27,9 @@ public class VideoManager {
         // A branding value selects the Easy Movie Texture backend; every other value uses AVPro
         // Video.
         if (ElsatorBranding.get_text(272, false) == "aaavr_compatible") {
-            EasyMovieTextureManager.get_instance().load_and_play(path, true, true, target, white, use_spatial);
+            EasyMovieTextureManager.get_instance().load_and_play(path, loop, autoplay, target, white, use_spatial);
         } else {
-            AVProVideoManager.get_instance().load_and_play(path, true, true, target, white, use_spatial);
+            AVProVideoManager.get_instance().load_and_play(path, loop, autoplay, target, white, use_spatial);
         }
     }
 

@@ -193,4 +193,23 @@ public class CinemaCanvasTests
 		}
 		finally { Directory.Delete(run, true); }
 	}
+
+	/// <summary>A local video too small to extract plays from the folder that the external storage's config.txt (CRLF) names,
+	/// not looping when its transition is stop.</summary>
+	[Fact]
+	public void a_small_local_video_plays_from_the_configured_folder_and_stops_at_its_end()
+	{
+		string run = Path.Combine(Path.GetTempPath(), "viewer-tests", Guid.NewGuid().ToString("N")), tours = Path.Combine(run, "tours");
+		Directory.CreateDirectory(Path.Combine(run, "sdcard", "sample"));
+		Directory.CreateDirectory(tours);
+		File.Copy(Path.Combine(Viewer.data_folder, "content/videos/Sm4mPle0XyCl1pVideo3_clip.mp4"), Path.Combine(tours, "B1gVideo09.mp4"));
+		File.WriteAllText(Path.Combine(run, "sdcard", "sample", "config.txt"), tours + "\r\n");
+		to_cinema(big, core => core.dynamic = false, run, () => {
+			DataManager.get_instance().files.First(f => f._id == "file_big").size = 244;
+			DataManager.get_instance().medias.First(m => m._id == "media_big").transition = "stop";
+		});
+		Assert.True(Viewer.until(() => ElsatorMedia.active_media.video_first_frame_ready));
+		Assert.Equal("file://" + Path.Combine(tours, "B1gVideo09.mp4"), player.m_VideoPath);
+		Assert.False(player.m_Loop_Manual);
+	}
 }

@@ -64,6 +64,7 @@ public class DebugScreenTests
 		Renderer sphere = Viewer.find<Renderer>("sphere");
 		Assert.True(Viewer.until(() => sphere.material.mainTexture != null));
 		Assert.Equal("Sm4mPle0XyCl1pVideo3_clip.mp4", sphere.material.mainTexture.name);
+		Assert.NotNull(sphere.GetComponent<RenderHeads.Media.AVProVideo.MediaPlayer>());
 
 		open("EasyMovieTexturePlayAndRemove", () => {
 			var player = Viewer.find<EasyMovieTexturePlayAndRemove>("screen");

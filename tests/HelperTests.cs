@@ -48,6 +48,8 @@ public class HelperTests
 		sub.sync_time(2800);
 		Assert.Equal("", sub.get_active_subtitle(2800));
 		Assert.Equal("Second\n", sub.get_active_subtitle(3100));
+		// The last block closes at the end of the text, with no line end after it.
+		Assert.Equal("Last\n", new Subtitle("1\n00:00:01,000 --> 00:00:02,000\nLast").get_active_subtitle(1500));
 	}
 
 	[Fact]

@@ -178,6 +178,12 @@ public class ViewingTests
 
 		look_at(Viewer.marker("Lobby"));
 		Assert.True(Viewer.in_scene("elsator_home_list", 5000), Application.loadedLevelName);
+
+		// A video destination is not preloaded: its preload completes once, at once.
+		int preloaded = 0;
+		media("media_clip").do_preload(() => preloaded++);
+		Viewer.frames(2);
+		Assert.Equal(1, preloaded);
 	}
 
 	[Fact]
@@ -331,6 +337,7 @@ public class ViewingTests
 		media("media_clip").spatial_audio = new ElsatorFile { hash = "Sp4t1al", extension = ".tbe" };
 		media("media_clip").navigate();
 		Viewer.frames(1);
+		Assert.Null(GameObject.Find("spatial_fl_object"));
 		TBE.TBSpatDecoder decoder = GameObject.Find("spatial_audio").GetComponent<TBE.TBSpatDecoder>();
 		bool playing() => (bool)typeof(TBE.TBSpatDecoder).GetField("playing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(decoder);
 		Assert.True(Viewer.until(() => ElsatorMedia.active_media.video_first_frame_ready || playing()));
