@@ -32,7 +32,10 @@ public class ActionFromUrl : MonoBehaviour
         if (TimeUtils.elapsed_in_milliseconds(start_time) > timeout)
         {
             // timeout
-            action(null);
+            if (action != null)
+            {
+                action(null);
+            }
             Destroy(gameObject);
         }
 

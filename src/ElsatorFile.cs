@@ -48,7 +48,7 @@ public class ElsatorFile
     // earlier in the path would cut that part out too.
     string ext = Path.GetExtension(this.contents_path);
 
-    string streaming_path_base = to_cdn(this.contents_path.Replace(ext, string.Empty) + "/");
+    string streaming_path_base = to_cdn((ext == string.Empty ? this.contents_path : this.contents_path.Replace(ext, string.Empty)) + "/");
     // The dev host is replaced before the plain host, so the shorter pattern cannot match inside
     // the dev host first.
     streaming_path_base = streaming_path_base.Replace("dev-cdn.media.example/content", "dev-cdn.media.example/movie");

@@ -394,7 +394,7 @@ public class ElsatorMedia : ElsatorBase
 
         music_object.transform.SetParent(parent.transform);
         // Places the source 1 unit along -X relative to the scene parent.
-        music_object.transform.position = new Vector3(-1.0f, 0.0f, 0.0f);
+        music_object.transform.localPosition = new Vector3(-1.0f, 0.0f, 0.0f);
     }
 
 
