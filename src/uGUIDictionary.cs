@@ -25,6 +25,11 @@ public class uGUIDictionary {
 	/// "items.0.title". The object graph must not contain cycles, or the recursion does not end.
 	/// </summary>
 	public static void update_with_instance(object instance, string parent = "") {
+		// A plain value (number, enum, date, string), such as a list element, is stored as it is.
+		if(instance is IConvertible) {
+			update(parent, instance.ToString());
+			return;
+		}
 		// fields update
 		var t = instance.GetType();
 		var fields = t.GetFields();	
@@ -96,20 +101,20 @@ public class uGUIDictionary {
 	    }
 	}
 	private static void update_dictionary_with_list(object instance, FieldInfo field, string parent) {
-		var T = field.FieldType.GetGenericArguments()[0];
+		var T = (field.FieldType.IsGenericType ? field.FieldType : field.FieldType.BaseType).GetGenericArguments()[0];
 	    var list = (IList)instance;
 	    // An empty list adds nothing and leaves older indexed keys in place.
 	    if(list.Count == 0) {
 	        return;
 	    }
-	    // Each element is flattened as an object under parent.index.
+	    // Each element is flattened under parent.index.
 	    for(int i = 0; i < list.Count; ++i) {
 	        var value = list[i];
 	        update_with_instance(value, parent + "." + i.ToString());
 	    }	
 	}
 	private static void update_dictionary_with_list(object instance, PropertyInfo property, string parent) {
-		var T = property.PropertyType.GetGenericArguments()[0];
+		var T = (property.PropertyType.IsGenericType ? property.PropertyType : property.PropertyType.BaseType).GetGenericArguments()[0];
 	    var list = (IList)instance;
 	    if(list.Count == 0) {
 	        return;

@@ -5,15 +5,19 @@ using UnityEngine.UI;
 using Xunit;
 
 public class HelperItem { public string title; public int n; }
+public class HelperTags : List<string> { }
 public class HelperModel
 {
 	public string name = "Ann", none;
 	public int age = 7;
 	public float score = 2;
 	public bool ok = true;
+	public long big = 8;
+	public HelperTags tags = new HelperTags { "x", "y" };
 	public List<HelperItem> items = new List<HelperItem> { new HelperItem { title = "a", n = 1 }, new HelperItem { title = "b", n = 2 } };
 	public HelperItem best = new HelperItem { title = "z" };
 	public string greeting => "hi " + name;
+	public HelperTags more => new HelperTags { "z" };
 }
 public class HelperCard : InstanceUI
 {
@@ -57,7 +61,8 @@ public class HelperTests
 		uGUIDictionary.update_with_instance(new HelperModel());
 		var expected = new Dictionary<string, string> {
 			["name"] = "Ann", ["age"] = "7", ["score"] = "2", ["ok"] = "True", ["items.0.title"] = "a", ["items.0.n"] = "1",
-			["items.1.title"] = "b", ["items.1.n"] = "2", ["best.title"] = "z", ["best.n"] = "0", ["greeting"] = "hi Ann" };
+			["items.1.title"] = "b", ["items.1.n"] = "2", ["best.title"] = "z", ["best.n"] = "0", ["greeting"] = "hi Ann",
+			["big"] = "8", ["tags.0"] = "x", ["tags.1"] = "y", ["more.0"] = "z" };
 		Assert.Equal(expected, uGUIDictionary.dictionary);
 		Assert.Equal("Ann is 7, b/z hi Ann {{missing}}", uGUIDictionary.replace_text_with_dictionary("{{name}} is {{age}}, {{items.1.title}}/{{best.title}} {{greeting}} {{missing}}"));
 	}
