@@ -138,8 +138,8 @@ public class LoggingManager
             string buffer = string.Empty;
             for (int i = 0; i < len; i++)
             {
-                // Random.value can return 1.0, giving index 36, one past the last symbol.
-                buffer += alphabet[(int)Mathf.Floor((UnityEngine.Random.value * kLogBase))];
+                // Random.value can return 1.0, giving index 36, which wraps to the first symbol.
+                buffer += alphabet[(int)Mathf.Floor((UnityEngine.Random.value * kLogBase)) % kLogBase];
             }
             return buffer;
         }
@@ -312,10 +312,9 @@ public class LoggingManager
             start();
         }
 
-        // Only names from event_types are stored; any other event name is ignored here.
-        if (event_type_list.Contains(event_name))
+        // Only names from event_types with LogData are stored; any other event is ignored here.
+        if (event_type_list.Contains(event_name) && data is LogData)
         {
-            // A data object that is not LogData becomes null, which store() then dereferences.
             store(data as LogData);
         }
     }
@@ -409,13 +408,13 @@ public class LoggingManager
             HttpTask.post_json_async(ConfigManager.get_instance().app_config.remote_api_url, remote_json)
             .ContinueWith(t =>
             {
-                Debug.Log(t.Result);
                 if (t.Exception != null)
                 {
                     Debug.Log(t.Exception.ToString());
                 }
                 else
                 {
+                    Debug.Log(t.Result);
                     // Only executed when the post succeeded; the callback runs on a task thread,
                     // not Unity's main thread.
                     var instructions = simple_json.JsonFill.create<List<EnduserInstruction>>(t.Result);
@@ -423,6 +422,7 @@ public class LoggingManager
                     {
                         // find first instruction which is not used.
                         var instruction = instructions.FirstOrDefault(i => !used_instruction_ids.Contains(i._id));
+                        if (instruction == null) return;
                         Debug.Log("instruction._id :" + instruction._id);
                         // remember to use.
                         used_instruction_ids.Add(instruction._id);
@@ -490,10 +490,13 @@ public class LoggingManager
         HttpTask.post_json_async(ConfigManager.get_instance().app_config.answer_api_url, json)
         .ContinueWith(t =>
         {
-            Debug.Log(t.Result);
             if (t.Exception != null)
             {
                 Debug.Log(t.Exception.ToString());
+            }
+            else
+            {
+                Debug.Log(t.Result);
             }
         }
         );

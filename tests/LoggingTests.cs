@@ -5,6 +5,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +24,8 @@ public class LoggingTests
 		// Executed before the viewer starts: not stored.
 		Viewer.home(at_dialog: () => EventManager.get_instance().execute("scene_shown", new LoggingManager.LogData("scene_shown", DataManager.get_instance().medias.First(m => m._id == "media_clip"))));
 		Viewer.open_folder();
+		// A listed event without LogData is not stored.
+		EventManager.get_instance().execute("scene_shown");
 		Viewer.press_marker("Info");
 		Viewer.press_marker("Garden");
 		Assert.True(Viewer.until(() => ElsatorMedia.active_media._id == "media_garden"));
@@ -48,6 +51,8 @@ public class LoggingTests
 	[Fact]
 	public void a_queued_instruction_is_taken_by_the_fifth_submit_and_applied_once()
 	{
+		Exception fault = null;
+		TaskScheduler.UnobservedTaskException += (s, e) => fault ??= e.Exception.InnerExceptions.FirstOrDefault(x => x.StackTrace?.Contains("LoggingManager") == true);
 		Viewer.home();
 		Viewer.open_folder();
 		var shown = DateTime.Now;
@@ -63,6 +68,9 @@ public class LoggingTests
 		Assert.True(Viewer.until(() => Viewer.received("/remote").Count == 2, 15000));
 		Viewer.frames(30);
 		Assert.Equal("media_garden", ElsatorMedia.active_media._id);
+		GC.Collect();
+		GC.WaitForPendingFinalizers();
+		Assert.Null(fault);
 	}
 
 	[Fact]
