@@ -8,9 +8,8 @@ public class Intent {
 	static AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
 	public static void ShareTextTwitter(string text, string url = "", string hashtags = ""){
-		// Parameters are concatenated without URL encoding, so spaces, '&' or '#' in them change
-		// the query.
-		var tweetURL = "http://www.twitter.com/intent/tweet?url=" + url + "&hashtags=" + hashtags + "&text=" + text;
+		// Parameters are URL encoded, so spaces, '&' or '#' in them stay in their own value.
+		var tweetURL = "http://www.twitter.com/intent/tweet?url=" + System.Uri.EscapeDataString(url) + "&hashtags=" + System.Uri.EscapeDataString(hashtags) + "&text=" + System.Uri.EscapeDataString(text);
 		SendImplicitUrl(tweetURL);
 	}
 
@@ -89,15 +88,18 @@ public class Intent {
 		intentObject.Dispose ();
 	}
 
-	public static void ShareCapture(string text)
+	public static async void ShareCapture(string text)
 	{
 		string file_name = "capture-" + System.DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss") + ".png";
 		string path = Application.persistentDataPath + "/" + file_name;
 
-		// The capture is written asynchronously under persistentDataPath, so the file may not yet
-		// exist when the share intent starts.
+		// The capture is written asynchronously under persistentDataPath, so the share intent
+		// waits, a frame at a time, until the file exists.
 		Application.CaptureScreenshot (file_name);
 		Debug.Log (path);
+		while (!System.IO.File.Exists (path)) {
+			await System.Threading.Tasks.Task.Yield ();
+		}
 		SendImage ("image/png", "ACTION_SEND", text, path);
 	}
 

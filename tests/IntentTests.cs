@@ -27,9 +27,12 @@ public class IntentTests
 			Viewer.press(IntentPlugin.get_instance().get_path());
 
 			Intent.ShareText("hi");
-			Intent.ShareTextTwitter("hi", "http://x.org", "tour");
+			Intent.ShareTextTwitter("hi & #bye", "http://x.org", "tour");
 			Intent.ShareTextFacebook("hi");
 			Intent.ShareCapture("look");
+			// The intent leaves once the capture, written in a later frame, is there.
+			Assert.True(Viewer.until(() => output.ToString().Contains("STREAM")));
+			Assert.Single(Directory.GetFiles(Application.persistentDataPath, "capture-*.png"));
 			Intent.OpenGallery();
 			Intent.OpenRate("com.example.tour");
 		}
@@ -41,7 +44,7 @@ public class IntentTests
 			"volume: 8", "volume: 9", "volume: 8",
 			"startActivity: action=android.intent.action.PICK type=video/* data= component= extras={}",
 			chooser + "text/plain data= component= extras={android.intent.extra.TEXT=hi}",
-			"startActivity: action=android.intent.action.VIEW type= data=http://www.twitter.com/intent/tweet?url=http://x.org&hashtags=tour&text=hi component= extras={}",
+			"startActivity: action=android.intent.action.VIEW type= data=http://www.twitter.com/intent/tweet?url=http%3A%2F%2Fx.org&hashtags=tour&text=hi%20%26%20%23bye component= extras={}",
 			chooser + "text/plain data= component=com.facebook.katana/com.facebook.composer.activity.ComposerActivity extras={android.intent.extra.TEXT=hi}",
 			chooser + "image/png data= component= extras={android.intent.extra.TEXT=look, android.intent.extra.STREAM=file://" + Application.persistentDataPath + "/capture-",
 			"startActivity: action=android.intent.action.PICK type=video/* data= component= extras={}",

@@ -36,11 +36,13 @@ namespace UnityEngine
 			Enum.TryParse(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "iv" ? "English" : new CultureInfo(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName).EnglishName, out SystemLanguage l) ? l : SystemLanguage.Unknown;
 
 		public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
-		/// <summary>Nothing is rendered, so the capture is a blank screen-sized PNG under persistentDataPath.</summary>
+		/// <summary>Nothing is rendered, so the capture is a blank screen-sized PNG under persistentDataPath. As on Android,
+		/// the call returns at once and the file is written later (in the next frame).</summary>
 		public static void CaptureScreenshot(string filename)
 		{
 			var t = new Texture2D(Screen.width, Screen.height);
-			File.WriteAllBytes(Path.Combine(persistentDataPath, filename), t.EncodeToPNG());
+			string path = Path.Combine(persistentDataPath, filename);
+			System.Threading.SynchronizationContext.Current.Post(_ => File.WriteAllBytes(path, t.EncodeToPNG()), null);
 		}
 		public static void Quit() => Engine.quit();
 	}
