@@ -47,9 +47,8 @@ public class ApiAnalytics
             {
                 Debug.Log("Exception:" + t.Exception);
             }
-            // IsCompleted is also true for a faulted task, so Result is read even after an
-            // exception.
-            if (t.IsCompleted)
+            // Only a task that completed without fault has a Result to read.
+            if (t.IsCompletedSuccessfully)
             {
                 Debug.Log("Success" + t.Result);
             }

@@ -36,7 +36,12 @@ public class EvalUtils
                 codes.RemoveAt(0);
                 string first = codes[0];
                 codes.RemoveAt(0);
-                return eval_recursive(null, Type.GetType(first_class), first, codes);
+                System.Type first_type = Type.GetType(first_class);
+                // A class its simple name does not find (e.g. an engine class) fails cleanly.
+                if (first_type == null) {
+                    return null;
+                }
+                return eval_recursive(null, first_type, first, codes);
             }
         }
         return null;

@@ -78,8 +78,11 @@ public static class InstanceHolderExtension {
 		return InstanceHolder.get_instance_from_gameoject<T>(go);
 	}
 	public static void SetInstance<T>(this GameObject go, T instance, bool fill_ui = false) where T : new() {
-		// Adds a new holder on every call; GetInstance reads the first one found.
-		var instance_holder = go.AddComponent<InstanceHolder>();
+		// A later call sets the holder already there, which GetInstance reads.
+		var instance_holder = go.GetComponent<InstanceHolder>();
+		if(instance_holder == null) {
+			instance_holder = go.AddComponent<InstanceHolder>();
+		}
 		instance_holder.instance = instance;
 		instance_holder.fill_ui = fill_ui;
 	}

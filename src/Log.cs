@@ -168,9 +168,9 @@ public class Log
             }
             foreach (Sample s in logging.samples)
             {
-                // v is flipped because texture rows count upward; v of 0 gives y = height, one
-                // past the top row.
-                head_track_log_texture.SetPixel((int)(s.head_u * width), height - (int)(s.head_v * height), Color.white);
+                // v is flipped because texture rows count upward: v of 0 is the top row, v of 1 the
+                // bottom one.
+                head_track_log_texture.SetPixel((int)(s.head_u * width), Mathf.Max(0, height - 1 - (int)(s.head_v * height)), Color.white);
             }
             head_track_log_texture.Apply();
 
