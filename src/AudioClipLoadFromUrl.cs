@@ -22,7 +22,8 @@ public class AudioClipLoadFromUrl : MonoBehaviour
 
         if (action_audiosource != null)
         {
-            action_audiosource(audio_source, www.GetAudioClip());
+            // A failed download hands on no clip.
+            action_audiosource(audio_source, www.error == null ? www.GetAudioClip() : null);
         }
         // Removes only this component, leaving the audio source and its object alive.
         Destroy(this);
