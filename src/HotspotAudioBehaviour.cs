@@ -44,7 +44,7 @@ public class HotspotAudioBehaviour : MonoBehaviour
 			{
 				audio_source.loop = false;
 
-				if(hotspot != null && hotspot.audio != null && audio_source.clip == null && !audio_source.isPlaying)
+				if(hotspot != null && hotspot.audio != null)
 				{
 					hotspot.audio.assign_audio(audio_source);
 				}

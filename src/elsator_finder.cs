@@ -58,10 +58,11 @@ public class elsator_finder : elsator_base
 		Transform thumbnail_ = file_object.transform.Find("RawImage");
 
 		string name = textObj.gameObject.GetComponent<Text>().text;
+		string full_path = Core.get_instance().active_file_finder.get_full_path(name);
 		// A video is one of the files the finder listed, so a folder whose name holds ".ts" is
 		// opened as a folder.
-		if (Core.get_instance().active_file_finder.files.Contains(Core.get_instance().active_file_finder.get_full_path(name))) {
-			play(Core.get_instance().active_file_finder.get_full_path(name));
+		if (Core.get_instance().active_file_finder.files.Contains(full_path)) {
+			play(full_path);
 		}
 		else {
 			Core.get_instance().active_file_finder.find(name, true);
